@@ -1,0 +1,857 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.Drawing;
+using DevExpress.XtraBars;
+using ILVSLib;
+using DevExpress.XtraTab;
+using VectorDraw.Serialize;
+using VectorDraw.Professional.vdObjects;
+using VectorDraw.Professional.vdCollections;
+using VectorDraw.Professional.vdPrimaries;
+using VectorDraw.Professional.vdFigures;
+using VectorDraw.Generics;
+using laylib = exnLib;
+using laylib2 = exnDrawings;
+using exnLib;
+using VectorDraw.Geometry;
+
+namespace renleVio
+{
+	public class DrawingsAuxFrm : ilForm
+	{
+		exnLib.IProjectDomainExt m_Proj;
+
+		protected laylib.toXtraTab xtDrawings;
+		private DevExpress.XtraBars.BarManager bmDrawingsAuxFrm;
+		private DevExpress.XtraBars.Bar bar1;
+		private DevExpress.XtraBars.BarButtonItem bbiSave__AndClose;
+		private DevExpress.XtraBars.BarButtonItem bbiZoomIn;
+		private DevExpress.XtraBars.BarButtonItem bbiZoomOut;
+		private DevExpress.XtraBars.BarButtonItem bbiZoomExtents;
+		private DevExpress.XtraBars.BarButtonItem bbiZoomWindow;
+		private DevExpress.XtraBars.BarButtonItem bbiOsnaps;
+		private DevExpress.XtraBars.BarButtonItem bbiOrtho;
+		private DevExpress.XtraBars.BarButtonItem bbiExit;
+		private DevExpress.XtraBars.Bar bar2;
+		private DevExpress.XtraBars.Bar bar3;
+		private DevExpress.XtraBars.BarDockControl barDockControlTop;
+		private DevExpress.XtraBars.BarDockControl barDockControlBottom;
+		private DevExpress.XtraBars.BarDockControl barDockControlLeft;
+		private DevExpress.XtraBars.BarDockControl barDockControlRight;
+		private DevExpress.XtraBars.BarButtonItem bbiOpenDocument;
+		private DevExpress.XtraBars.BarButtonItem bbiLinear;
+		private DevExpress.XtraBars.BarButtonItem bbiArea;
+		private DevExpress.XtraBars.BarButtonItem bbiRecording;
+		private DevExpress.XtraBars.BarButtonItem bbiDeleteX__ClearAll;
+		private DevExpress.XtraBars.BarButtonItem bbiPolarTrackLock;
+		private DevExpress.XtraBars.BarButtonItem bbiTerminateJob;
+		private DevExpress.XtraBars.BarButtonItem bbiDrawingArc;
+		private DevExpress.XtraBars.BarButtonItem bbiUndo;
+		public DevExpress.XtraBars.PopupMenu ppRightClick;
+
+		private System.ComponentModel.IContainer components = null;
+
+		private laylib.toXtraTab m_DocsContainer { get{ return this.xtDrawings; } }
+
+		/// <summary>
+		/// Resolves to null when the selected tab holds no DrawingAuxCtrl or no tab is selected.
+		/// The m_Doc property is then null too.
+		/// </summary>
+		private DrawingAuxCtrl m_DrawingAuxCtrl { get { return m_DocsContainer.FormInTabPage(m_DocsContainer.SelectedTabPage) as DrawingAuxCtrl; } }
+
+		vdDocument m_Doc { get { return m_DrawingAuxCtrl!=null? m_DrawingAuxCtrl.vdDoc: null; } }
+
+		Point m_Location= Point.Empty;
+
+		public bool Recording = false;
+
+		public DrawingsAuxFrm(): base()
+		{
+			this.InitializeComponent();
+		}
+		public DrawingsAuxFrm(IProjectDomainExt proj)
+		{
+			this.InitializeComponent();
+			base.PrepareControls(this.bmDrawingsAuxFrm);
+			base.AdjustScreenSize();
+
+			m_Proj= proj;
+			StartPosition = FormStartPosition.Manual;
+		}
+
+		public override void ExportFormToXLS(string XLSFilename)
+		{
+			ilLIB.ExportFormControls(XLSFilename, this, bmDrawingsAuxFrm);
+		}
+
+		private void DrawingsAuxFrm_Load(object sender, System.EventArgs e)
+		{
+			this.xtDrawings.SelectedPageChanged += new DevExpress.XtraTab.TabPageChangedEventHandler(this.XtDrawings_SelectedPageChanged);
+			this.xtDrawings.SelectedPageChanging += new DevExpress.XtraTab.TabPageChangingEventHandler(this.XtDrawings_SelectedPageChanging);
+			this.xtDrawings.CloseButtonClick += new EventHandler(XtDrawings_CloseButtonClick);
+
+			this.ppRightClick.BeforePopup += new System.ComponentModel.CancelEventHandler(this.ppRightClick_BeforePopup);
+
+			bbiDrawingArc.ItemClick += new ItemClickEventHandler(bbiDrawingArc_ItemClick);
+			bbiTerminateJob.ItemClick += new ItemClickEventHandler(bbiTerminateJob_ItemClick);
+			bbiUndo.ItemClick += new ItemClickEventHandler(bbiUndo_ItemClick);
+
+
+			SetButtons();
+		}
+
+		void bbiUndo_ItemClick(object sender, ItemClickEventArgs e)
+		{
+			m_Doc.SendCommandActionString("U");
+		}
+
+		void bbiTerminateJob_ItemClick(object sender, ItemClickEventArgs e)
+		{
+			StopRecording();
+		}
+
+		void bbiDrawingArc_ItemClick(object sender, ItemClickEventArgs e)
+		{
+			// The arc toggle switches the running polyline command between arc segments ("A") and
+			// line segments ("L").
+			if(bbiDrawingArc.Down)
+				m_Doc.SendCommandActionString("A");
+			else
+				m_Doc.SendCommandActionString("L");
+		}
+
+		/// <summary>
+		/// Enables every toolbar item, except that items in the "Drawing" category need an open
+		/// document. The recording-only items follow the Recording flag. The ortho and polar
+		/// buttons are then resynced from the current document, because each tab holds its own
+		/// document.
+		/// </summary>
+		void SetButtons()
+		{
+			foreach(BarItem I in bmDrawingsAuxFrm.Items)
+				if(I.Category.Name=="Drawing")
+					I.Enabled= (m_Doc!=null);
+				else
+					I.Enabled= true;
+			bbiRecording.Enabled= Recording;
+			bbiDrawingArc.Enabled= Recording;
+			bbiUndo.Enabled= Recording;
+
+			if(m_Doc!=null)
+			{
+				bbiOrtho.Down= m_Doc.OrthoMode;
+				SetPolarTrackMode(bbiPolarTrackLock.Down);
+			}
+		}
+
+		/// <summary>
+		/// Every menu item is disabled first and only the ones that apply are turned back on.
+		/// Terminate and undo need an active recording. The arc toggle also needs the active action
+		/// to accept at least one action.
+		/// </summary>
+		private void ppRightClick_BeforePopup(object sender, System.ComponentModel.CancelEventArgs e)
+		{
+			if(m_Doc==null)
+				e.Cancel= true;
+
+			for(int i=0; i<ppRightClick.ItemLinks.Count;i++)
+				ppRightClick.ItemLinks[i].Item.Enabled= false; 
+ 
+			if(Recording)
+			{
+				string acceptedActions=laylib.vdActionExt.GetAcceptedActions(this.m_Doc.ActiveLayOut.ActiveAction);
+				bbiTerminateJob.Enabled= true;
+				bbiUndo.Enabled= true;
+			
+				if(acceptedActions !="")
+					bbiDrawingArc.Enabled= true;
+			}
+		}
+
+		private void XtDrawings_CloseButtonClick(object sender, EventArgs e)
+		{
+			DevExpress.XtraTab.ViewInfo.ClosePageButtonEventArgs args = e as DevExpress.XtraTab.ViewInfo.ClosePageButtonEventArgs;
+
+			ClosePage(args.Page as XtraTabPage);
+
+			SetButtons();
+		}
+
+		private void XtDrawings_SelectedPageChanging(object sender, DevExpress.XtraTab.TabPageChangingEventArgs e)
+		{
+			SetButtons();
+		}
+
+		private void XtDrawings_SelectedPageChanged(object sender, DevExpress.XtraTab.TabPageChangedEventArgs e)
+		{
+			SetButtons();
+		}
+
+		public bool ClosePage(XtraTabPage tp )
+		{
+			if(tp==null)
+				return false;
+
+			ContainerControl ctrl = m_DocsContainer.FormInTabPage(tp);
+
+			if(ctrl is DrawingAuxCtrl)
+			{
+				m_DocsContainer.CloseForm(tp);
+
+				SetButtons();
+
+				return true;
+			}
+			else
+				return false;
+		}
+
+		void OpenDrawing(System.Guid drawingId)
+		{
+			if(drawingId==Guid.Empty)
+			{
+				ilLIB.MsgBoxRsrc("NoSelectedDrawing");
+				return;
+			}
+
+			DevExpress.XtraTab.XtraTabPage p= m_DocsContainer.FormIsOpen(drawingId.ToString());
+			if(p==null)
+			{ 
+				DrawingAuxCtrl docCtrl =null;
+				Cursor oldCur= Cursor.Current;
+				try
+				{
+					Cursor.Current= Cursors.WaitCursor;
+
+					System.Data.DataTable dT=m_Proj.Services.ProjectsHostServices.LoadDrawing(drawingId, "FieldsSpecId=1");
+					// Exactly one row must come back. Zero rows or duplicates both count as "not
+					// found".
+					if(dT.Rows.Count!=1)
+						ilLIB.ThrowExceptionSNH("Doc not found -1");
+
+					// Load the document
+					docCtrl = new DrawingAuxCtrl( m_Proj, drawingId, this);
+					docCtrl.Text= dT.Rows[0]["DRNGTitle"].ToString();
+                    p= m_DocsContainer.AddUserControl(docCtrl, "");
+
+					// AfterLoad runs only after the control is placed in a tab page.
+					docCtrl.AfterLoad();
+					p.ShowCloseButton= DevExpress.Utils.DefaultBoolean.True;
+				}
+				catch(Exception E)
+				{
+					// If loading fails after the tab was added, the half-built tab and its control
+					// are removed and disposed, so a failed drawing leaves no empty tab behind.
+					if((p= m_DocsContainer.FormIsOpen(drawingId.ToString()))!=null)
+					{ 
+						System.Windows.Forms.ContainerControl f= m_DocsContainer.FormInTabPage(p);
+						if(f!=null)
+						{
+							p.Controls.Remove(f);
+							m_DocsContainer.TabPages.Remove(p); 
+						}
+					}
+					if(docCtrl!=null)
+						docCtrl.Dispose();
+
+					ilLIB.HandleExceptions(E, true, true);
+				}
+				finally
+				{
+					Cursor.Current= oldCur;
+				}
+			}
+			else
+			{
+				// The drawing is already open, so its tab is shown instead of loading it a second
+				// time.
+				if(m_DocsContainer.FormInTabPage(p)!=m_DrawingAuxCtrl)
+					m_DocsContainer.ShowPage(drawingId.ToString());
+			}
+			SetButtons();
+		}
+
+		bool selecting=false;
+
+		/// <summary>
+		/// The selecting flag stops the picker from opening again while it is already showing, for
+		/// example when VisibleChanged and the button both fire.
+		/// </summary>
+		void SelectDrawing()
+		{
+			if(selecting ) return;
+			try
+			{ 
+				selecting=true;
+
+				laylib2.EditDrawingsTreeAction act= new laylib2.EditDrawingsTreeAction(OperationId, m_Proj, laylib.DrawingsTreeMode.Select);
+				if(act.PerformAction(this))
+					OpenDrawing(act.DrawingId);
+			}
+			finally
+			{ 
+				selecting=false;
+			}
+		}
+
+		private void bbiOpenDocument_ItemClick(object sender, ItemClickEventArgs e)
+		{
+			SelectDrawing();
+		}
+
+		private void bbiZoom_ItemClick(object sender, ItemClickEventArgs e)
+		{
+			if(m_Doc!=null)
+				vdDocumentExt.ZoomAction(m_Doc, e.Item);
+		}
+
+		private void bbiOsnaps_ItemClick(object sender, ItemClickEventArgs e)
+		{
+			if(m_Doc!=null)
+			{
+				OsnapMode om= m_DrawingAuxCtrl.m_CurOsnapMode;
+				if(laylib2.OSnapsFrm.SetOsnapMode(this.OperationId, m_Doc, ref om))
+				   m_DrawingAuxCtrl.m_CurOsnapMode= om;
+			}
+		}
+
+		/// <summary>
+		/// Returns true, after showing a message, while a trace is in progress. Exit, save and
+		/// closing are all refused in that state.
+		/// </summary>
+		private bool IsRecording()
+		{
+			if(Recording)
+			{
+				ilLIB.MsgBoxRsrc("TerminateMeasurementCommandBeforeExecutingCommand");
+				return true;
+			}
+			return false;
+		}
+
+		private void bbiExit_ItemClick(object sender, ItemClickEventArgs e)
+		{
+			if(!IsRecording())
+				this.DialogResult= DialogResult.Cancel;	
+		}
+
+		private void bbiOrtho_ItemClick(object sender, ItemClickEventArgs e)
+		{
+			if(m_Doc!=null)
+				m_Doc.OrthoMode= (e.Item as BarButtonItem).Down;
+		}
+
+		private void DrawingsAuxFrm_VisibleChanged(object sender, System.EventArgs e)
+		{
+			if(Visible)
+			{
+				// The picker is deferred with BeginInvoke so that it opens after the form has
+				// finished showing. It opens only when no drawing tab exists yet.
+				if(xtDrawings.TabPages.Count==0)
+					this.BeginInvoke(new MethodInvoker(SelectDrawing));
+			}
+		}
+
+		private void bbiSave__AndClose_ItemClick(object sender, ItemClickEventArgs e)
+		{
+			if(!IsRecording())
+			{ 
+				this.DialogResult= DialogResult.OK;
+			}
+		}
+
+		private void DrawingsAuxFrm_FormClosing(object sender, FormClosingEventArgs e)
+		{
+			if(IsRecording())
+				e.Cancel= true;
+			else
+				m_Location=new Point(this.Location.X, this.Location.Y);
+		}
+
+		public override void FrmShow(Form owner)
+		{
+			// Point.Empty means no earlier close, so the first showing keeps the position the form
+			// was given.
+			if(m_Location!=Point.Empty)
+				Location= new Point(m_Location.X, m_Location.Y);
+			this.ShowDialog(owner);
+		}
+
+		/// <summary>
+		/// Starts a polyline trace on the "MsrmntsLayer" layer and returns the new polyline, or
+		/// null when no document is open or the command is exited. With isClosed true the trace is
+		/// closed into an area and hatched red while it is drawn.
+		/// </summary>
+		vdPolyline GetPolyline(bool isClosed)
+		{
+			if(m_Doc==null)
+				return null;
+
+			// The layer is made active before recording starts, so the polyline that CmdPolyLine
+			// adds lands on the measurement layer.
+			m_Doc.SetActiveLayer(m_DrawingAuxCtrl.GetLayer("MsrmntsLayer"));
+			try
+            {
+				// Each new trace starts in line mode. The arc toggle from an earlier trace must
+				// not carry over.
+				bbiDrawingArc.Down= false;
+                StartRecording();
+
+                if(isClosed)
+                    laylib.vdDocumentExt.SetAreaHatch(m_Doc, new vdColor(Color.Red), true);
+
+                if (!m_Doc.CommandAction.CmdPolyLine())
+					return null; //exit command
+
+                // The finished polyline is read back as the last entity of the active layout, so
+                // nothing may add an entity between the command and this read.
+                vdPolyline pl = m_Doc.ActiveLayOut.Entities.Last as vdPolyline;
+
+				if(isClosed)
+				{
+					// The trace is closed here, after the command has ended, so an area is always
+					// a closed figure whatever point the user stopped at.
+					pl.Flag= VectorDraw.Professional.Constants.VdConstPlineFlag.PlFlagCLOSE;
+					pl.Update();
+					m_Doc.Redraw(true);
+				}
+				
+				SelectFigure(pl);
+
+				return pl;
+            }
+            finally
+            {
+                // This runs on every exit path, including the early null return and exceptions.
+                // Recording is therefore never left on, and the area hatch is always reset.
+                StopRecording();
+
+                if(isClosed)
+                    laylib.vdDocumentExt.ResetAreaHatch(m_Doc);
+            }
+
+		}
+
+		void SelectFigure(vdPolyline pl)
+		{
+			laylib.vdDocumentExt.SelectFigure(m_Doc, pl);
+			m_DrawingAuxCtrl.SetCurFigure(pl, true);
+        }
+
+        private void bbiLine_ItemClick(object sender, ItemClickEventArgs e)
+		{
+			GetPolyline(false);
+		}
+
+		private void bbiArea_ItemClick(object sender, ItemClickEventArgs e)
+		{
+			GetPolyline(true);
+		}
+
+		/// <summary>
+		/// SetButtons reads Recording, so the flag has to be set before the buttons are refreshed.
+		/// </summary>
+		private void SetRecording(bool IsOn)
+        {
+            Recording = IsOn;
+			SetButtons();
+            bbiRecording.Enabled = IsOn;
+
+        }
+
+		private void StartRecording()
+        {
+            SetRecording(true);
+			SelectFigure(null);
+        }
+
+        /// <summary>
+        /// Cancels the current command and then every nested action until no open loops remain, so
+        /// no half-finished action stays active after recording ends.
+        /// </summary>
+        private void StopRecording()
+        {
+            m_Doc.CommandAction.Cancel();
+            while (m_Doc.CommandAction.OpenLoops > 0)
+            {
+                m_Doc.ActiveLayOut.ActiveAction.CancelAction(m_Doc.ActiveLayOut.ActiveAction);
+            }
+            SetRecording(false);
+        }
+
+        private void bbiRecording_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            StopRecording();
+        }
+
+        private void bbiClearAll_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            laylib.vdLayerExt.Clear( m_DrawingAuxCtrl.GetLayer("MsrmntsLayer"));
+            m_Doc.Redraw(true);
+        }
+
+		/// <summary>
+		/// With isOn false the lock angle falls to 1/3600 of a degree (one arc second), which in
+		/// practice leaves the direction free. With isOn true it uses the configured measurement
+		/// angle. Passing disable as true also turns polar tracking and its lock off.
+		/// </summary>
+		private void SetPolarTrackMode(bool isOn, bool disable=false)
+		{
+			if(m_Doc==null) return ;
+
+			if(bbiPolarTrackLock.Down!=isOn)
+				bbiPolarTrackLock.Down= isOn;
+
+			m_Doc.PolarTrack= !disable;
+			m_Doc.PolarTrackLock=  m_Doc.PolarTrack;
+			m_Doc.PolarTrackDispProps.SetOffsetXY(10, 30);
+			double angle= isOn?exnLib.MeasurementSettings.MsrmntSettings.PolarTrackAngle :1.0/3600;
+			m_Doc.PolarTrackAngle=  Globals.DegreesToRadians(angle);
+
+		}
+
+		private void bbiPolarTrackLock_ItemClick(object sender, ItemClickEventArgs e)
+		{
+			SetPolarTrackMode(bbiPolarTrackLock.Down);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if(disposing && components!=null)
+			{
+				components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
+		private void InitializeComponent()
+		{
+			this.components = new System.ComponentModel.Container();
+			this.xtDrawings = new laylib.toXtraTab();
+			this.bmDrawingsAuxFrm = new DevExpress.XtraBars.BarManager(this.components);
+			this.bar1 = new DevExpress.XtraBars.Bar();
+			this.bbiSave__AndClose = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiOpenDocument = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiLinear = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiArea = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiDeleteX__ClearAll = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiRecording = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiZoomIn = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiZoomOut = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiZoomExtents = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiZoomWindow = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiOsnaps = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiPolarTrackLock = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiExit = new DevExpress.XtraBars.BarButtonItem();
+			this.bar2 = new DevExpress.XtraBars.Bar();
+			this.bar3 = new DevExpress.XtraBars.Bar();
+			this.barDockControlTop = new DevExpress.XtraBars.BarDockControl();
+			this.barDockControlBottom = new DevExpress.XtraBars.BarDockControl();
+			this.barDockControlLeft = new DevExpress.XtraBars.BarDockControl();
+			this.barDockControlRight = new DevExpress.XtraBars.BarDockControl();
+			this.bbiOrtho = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiTerminateJob = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiDrawingArc = new DevExpress.XtraBars.BarButtonItem();
+			this.bbiUndo = new DevExpress.XtraBars.BarButtonItem();
+			this.ppRightClick = new DevExpress.XtraBars.PopupMenu(this.components);
+			((System.ComponentModel.ISupportInitialize)(this.xtDrawings)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.bmDrawingsAuxFrm)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.ppRightClick)).BeginInit();
+			this.SuspendLayout();
+			// 
+			// ttcCommon
+			// 
+			this.ttcCommon.Appearance.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(161)));
+			this.ttcCommon.Appearance.Options.UseFont = true;
+			// 
+			// xtDrawings
+			// 
+			this.xtDrawings.AppearancePage.PageClient.BackColor = System.Drawing.Color.Transparent;
+			this.xtDrawings.AppearancePage.PageClient.Options.UseBackColor = true;
+			this.xtDrawings.ClosePageButtonShowMode = DevExpress.XtraTab.ClosePageButtonShowMode.InAllTabPageHeaders;
+			this.xtDrawings.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.xtDrawings.Location = new System.Drawing.Point(0, 49);
+			this.xtDrawings.Name = "xtDrawings";
+			this.xtDrawings.Size = new System.Drawing.Size(1005, 483);
+			this.xtDrawings.TabIndex = 8;
+			// 
+			// bmDrawingsAuxFrm
+			// 
+			this.bmDrawingsAuxFrm.Bars.AddRange(new DevExpress.XtraBars.Bar[] {
+            this.bar1,
+            this.bar2,
+            this.bar3});
+			this.bmDrawingsAuxFrm.Categories.AddRange(new DevExpress.XtraBars.BarManagerCategory[] {
+            new DevExpress.XtraBars.BarManagerCategory("Drawing", new System.Guid("a1d6ef73-6050-4871-aa52-7e7896f17a70"))});
+			this.bmDrawingsAuxFrm.DockControls.Add(this.barDockControlTop);
+			this.bmDrawingsAuxFrm.DockControls.Add(this.barDockControlBottom);
+			this.bmDrawingsAuxFrm.DockControls.Add(this.barDockControlLeft);
+			this.bmDrawingsAuxFrm.DockControls.Add(this.barDockControlRight);
+			this.bmDrawingsAuxFrm.Form = this;
+			this.bmDrawingsAuxFrm.Items.AddRange(new DevExpress.XtraBars.BarItem[] {
+            this.bbiSave__AndClose,
+            this.bbiZoomIn,
+            this.bbiZoomOut,
+            this.bbiZoomExtents,
+            this.bbiZoomWindow,
+            this.bbiOsnaps,
+            this.bbiExit,
+            this.bbiOrtho,
+            this.bbiOpenDocument,
+            this.bbiLinear,
+            this.bbiArea,
+            this.bbiRecording,
+            this.bbiDeleteX__ClearAll,
+            this.bbiPolarTrackLock,
+            this.bbiTerminateJob,
+            this.bbiDrawingArc,
+            this.bbiUndo});
+			this.bmDrawingsAuxFrm.MainMenu = this.bar2;
+			this.bmDrawingsAuxFrm.MaxItemId = 19;
+			this.bmDrawingsAuxFrm.StatusBar = this.bar3;
+			// 
+			// bar1
+			// 
+			this.bar1.BarName = "Tools";
+			this.bar1.DockCol = 0;
+			this.bar1.DockRow = 0;
+			this.bar1.DockStyle = DevExpress.XtraBars.BarDockStyle.Top;
+			this.bar1.LinksPersistInfo.AddRange(new DevExpress.XtraBars.LinkPersistInfo[] {
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiSave__AndClose),
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiOpenDocument, true),
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiLinear, true),
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiArea),
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiDeleteX__ClearAll, true),
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiRecording, true),
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiZoomIn, true),
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiZoomOut),
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiZoomExtents),
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiZoomWindow),
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiOsnaps),
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiPolarTrackLock),
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiExit, true)});
+			this.bar1.OptionsBar.AllowQuickCustomization = false;
+			this.bar1.OptionsBar.DrawDragBorder = false;
+			this.bar1.OptionsBar.UseWholeRow = true;
+			this.bar1.Text = "Tools";
+			// 
+			// bbiSave__AndClose
+			// 
+			this.bbiSave__AndClose.Caption = "Save and close";
+			this.bbiSave__AndClose.Id = 0;
+			this.bbiSave__AndClose.Name = "bbiSave__AndClose";
+			this.bbiSave__AndClose.PaintStyle = DevExpress.XtraBars.BarItemPaintStyle.CaptionGlyph;
+			this.bbiSave__AndClose.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiSave__AndClose_ItemClick);
+			// 
+			// bbiOpenDocument
+			// 
+			this.bbiOpenDocument.Caption = "Open drawing";
+			this.bbiOpenDocument.Id = 10;
+			this.bbiOpenDocument.Name = "bbiOpenDocument";
+			this.bbiOpenDocument.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiOpenDocument_ItemClick);
+			// 
+			// bbiLinear
+			// 
+			this.bbiLinear.Caption = "Line";
+			this.bbiLinear.Id = 11;
+			this.bbiLinear.Name = "bbiLinear";
+			this.bbiLinear.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiLine_ItemClick);
+			// 
+			// bbiArea
+			// 
+			this.bbiArea.Caption = "Area";
+			this.bbiArea.Id = 12;
+			this.bbiArea.Name = "bbiArea";
+			this.bbiArea.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiArea_ItemClick);
+			// 
+			// bbiDeleteX__ClearAll
+			// 
+			this.bbiDeleteX__ClearAll.Caption = "Clear all";
+			this.bbiDeleteX__ClearAll.CategoryGuid = new System.Guid("a1d6ef73-6050-4871-aa52-7e7896f17a70");
+			this.bbiDeleteX__ClearAll.Id = 14;
+			this.bbiDeleteX__ClearAll.Name = "bbiDeleteX__ClearAll";
+			this.bbiDeleteX__ClearAll.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiClearAll_ItemClick);
+			// 
+			// bbiRecording
+			// 
+			this.bbiRecording.Caption = "Recording";
+			this.bbiRecording.Id = 13;
+			this.bbiRecording.Name = "bbiRecording";
+			this.bbiRecording.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiRecording_ItemClick);
+			// 
+			// bbiZoomIn
+			// 
+			this.bbiZoomIn.Caption = "bbiZoomIn";
+			this.bbiZoomIn.CategoryGuid = new System.Guid("a1d6ef73-6050-4871-aa52-7e7896f17a70");
+			this.bbiZoomIn.Id = 3;
+			this.bbiZoomIn.Name = "bbiZoomIn";
+			this.bbiZoomIn.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiZoom_ItemClick);
+			// 
+			// bbiZoomOut
+			// 
+			this.bbiZoomOut.Caption = "bbiZoomOut";
+			this.bbiZoomOut.CategoryGuid = new System.Guid("a1d6ef73-6050-4871-aa52-7e7896f17a70");
+			this.bbiZoomOut.Id = 4;
+			this.bbiZoomOut.Name = "bbiZoomOut";
+			this.bbiZoomOut.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiZoom_ItemClick);
+			// 
+			// bbiZoomExtents
+			// 
+			this.bbiZoomExtents.Caption = "bbiZoomExtents";
+			this.bbiZoomExtents.CategoryGuid = new System.Guid("a1d6ef73-6050-4871-aa52-7e7896f17a70");
+			this.bbiZoomExtents.Id = 5;
+			this.bbiZoomExtents.Name = "bbiZoomExtents";
+			this.bbiZoomExtents.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiZoom_ItemClick);
+			// 
+			// bbiZoomWindow
+			// 
+			this.bbiZoomWindow.Caption = "bbiZoomWindow";
+			this.bbiZoomWindow.CategoryGuid = new System.Guid("a1d6ef73-6050-4871-aa52-7e7896f17a70");
+			this.bbiZoomWindow.Id = 6;
+			this.bbiZoomWindow.Name = "bbiZoomWindow";
+			this.bbiZoomWindow.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiZoom_ItemClick);
+			// 
+			// bbiOsnaps
+			// 
+			this.bbiOsnaps.Caption = "bbiOsnaps";
+			this.bbiOsnaps.CategoryGuid = new System.Guid("a1d6ef73-6050-4871-aa52-7e7896f17a70");
+			this.bbiOsnaps.Id = 7;
+			this.bbiOsnaps.Name = "bbiOsnaps";
+			this.bbiOsnaps.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiOsnaps_ItemClick);
+			// 
+			// bbiPolarTrackLock
+			// 
+			this.bbiPolarTrackLock.ButtonStyle = DevExpress.XtraBars.BarButtonStyle.Check;
+			this.bbiPolarTrackLock.Caption = "Polar track";
+			this.bbiPolarTrackLock.CategoryGuid = new System.Guid("a1d6ef73-6050-4871-aa52-7e7896f17a70");
+			this.bbiPolarTrackLock.Id = 15;
+			this.bbiPolarTrackLock.Name = "bbiPolarTrackLock";
+			this.bbiPolarTrackLock.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiPolarTrackLock_ItemClick);
+			// 
+			// bbiExit
+			// 
+			this.bbiExit.Caption = "Exit";
+			this.bbiExit.Id = 8;
+			this.bbiExit.Name = "bbiExit";
+			this.bbiExit.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiExit_ItemClick);
+			// 
+			// bar2
+			// 
+			this.bar2.BarName = "Main menu";
+			this.bar2.DockCol = 0;
+			this.bar2.DockRow = 1;
+			this.bar2.DockStyle = DevExpress.XtraBars.BarDockStyle.Top;
+			this.bar2.OptionsBar.MultiLine = true;
+			this.bar2.OptionsBar.UseWholeRow = true;
+			this.bar2.Text = "Main menu";
+			this.bar2.Visible = false;
+			// 
+			// bar3
+			// 
+			this.bar3.BarName = "Status bar";
+			this.bar3.CanDockStyle = DevExpress.XtraBars.BarCanDockStyle.Bottom;
+			this.bar3.DockCol = 0;
+			this.bar3.DockRow = 0;
+			this.bar3.DockStyle = DevExpress.XtraBars.BarDockStyle.Bottom;
+			this.bar3.OptionsBar.AllowQuickCustomization = false;
+			this.bar3.OptionsBar.DrawDragBorder = false;
+			this.bar3.OptionsBar.UseWholeRow = true;
+			this.bar3.Text = "Status bar";
+			this.bar3.Visible = false;
+			// 
+			// barDockControlTop
+			// 
+			this.barDockControlTop.CausesValidation = false;
+			this.barDockControlTop.Dock = System.Windows.Forms.DockStyle.Top;
+			this.barDockControlTop.Location = new System.Drawing.Point(0, 0);
+			this.barDockControlTop.Manager = this.bmDrawingsAuxFrm;
+			this.barDockControlTop.Size = new System.Drawing.Size(1005, 49);
+			// 
+			// barDockControlBottom
+			// 
+			this.barDockControlBottom.CausesValidation = false;
+			this.barDockControlBottom.Dock = System.Windows.Forms.DockStyle.Bottom;
+			this.barDockControlBottom.Location = new System.Drawing.Point(0, 532);
+			this.barDockControlBottom.Manager = this.bmDrawingsAuxFrm;
+			this.barDockControlBottom.Size = new System.Drawing.Size(1005, 23);
+			// 
+			// barDockControlLeft
+			// 
+			this.barDockControlLeft.CausesValidation = false;
+			this.barDockControlLeft.Dock = System.Windows.Forms.DockStyle.Left;
+			this.barDockControlLeft.Location = new System.Drawing.Point(0, 49);
+			this.barDockControlLeft.Manager = this.bmDrawingsAuxFrm;
+			this.barDockControlLeft.Size = new System.Drawing.Size(0, 483);
+			// 
+			// barDockControlRight
+			// 
+			this.barDockControlRight.CausesValidation = false;
+			this.barDockControlRight.Dock = System.Windows.Forms.DockStyle.Right;
+			this.barDockControlRight.Location = new System.Drawing.Point(1005, 49);
+			this.barDockControlRight.Manager = this.bmDrawingsAuxFrm;
+			this.barDockControlRight.Size = new System.Drawing.Size(0, 483);
+			// 
+			// bbiOrtho
+			// 
+			this.bbiOrtho.ButtonStyle = DevExpress.XtraBars.BarButtonStyle.Check;
+			this.bbiOrtho.Caption = "Ortho";
+			this.bbiOrtho.CategoryGuid = new System.Guid("a1d6ef73-6050-4871-aa52-7e7896f17a70");
+			this.bbiOrtho.Id = 9;
+			this.bbiOrtho.Name = "bbiOrtho";
+			this.bbiOrtho.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiOrtho_ItemClick);
+			// 
+			// bbiTerminateJob
+			// 
+			this.bbiTerminateJob.Caption = "Terminate job";
+			this.bbiTerminateJob.Id = 16;
+			this.bbiTerminateJob.Name = "bbiTerminateJob";
+			// 
+			// bbiDrawingArc
+			// 
+			this.bbiDrawingArc.ButtonStyle = DevExpress.XtraBars.BarButtonStyle.Check;
+			this.bbiDrawingArc.Caption = "Drawing arc";
+			this.bbiDrawingArc.Id = 17;
+			this.bbiDrawingArc.ItemShortcut = new DevExpress.XtraBars.BarShortcut(System.Windows.Forms.Keys.F10);
+			this.bbiDrawingArc.Name = "bbiDrawingArc";
+			// 
+			// bbiUndo
+			// 
+			this.bbiUndo.Caption = "Undo";
+			this.bbiUndo.Id = 18;
+			this.bbiUndo.ItemShortcut = new DevExpress.XtraBars.BarShortcut((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Z));
+			this.bbiUndo.Name = "bbiUndo";
+			// 
+			// ppRightClick
+			// 
+			this.ppRightClick.LinksPersistInfo.AddRange(new DevExpress.XtraBars.LinkPersistInfo[] {
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiTerminateJob),
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiUndo),
+            new DevExpress.XtraBars.LinkPersistInfo(this.bbiDrawingArc)});
+			this.ppRightClick.Manager = this.bmDrawingsAuxFrm;
+			this.ppRightClick.Name = "ppRightClick";
+			// 
+			// DrawingsAuxFrm
+			// 
+			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+			this.ClientSize = new System.Drawing.Size(1005, 555);
+			this.Controls.Add(this.xtDrawings);
+			this.Controls.Add(this.barDockControlLeft);
+			this.Controls.Add(this.barDockControlRight);
+			this.Controls.Add(this.barDockControlBottom);
+			this.Controls.Add(this.barDockControlTop);
+			this.Name = "DrawingsAuxFrm";
+			this.ShowInTaskbar = false;
+			this.Text = "DrawingsAuxFrm";
+			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.DrawingsAuxFrm_FormClosing);
+			this.Load += new System.EventHandler(this.DrawingsAuxFrm_Load);
+			this.VisibleChanged += new System.EventHandler(this.DrawingsAuxFrm_VisibleChanged);
+			((System.ComponentModel.ISupportInitialize)(this.xtDrawings)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.bmDrawingsAuxFrm)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.ppRightClick)).EndInit();
+			this.ResumeLayout(false);
+			this.PerformLayout();
+		}
+	}
+}
