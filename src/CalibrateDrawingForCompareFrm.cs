@@ -85,13 +85,13 @@ namespace renleVio
             // returns and the form is on screen. Any other operation just shows the drawing.
             switch (drngOp)
             {
-                case DrawingOps.OP_Scale:
+                case DrawingOps.doSetScale:
                     BeginInvoke(new MethodInvoker(this.GetScale));
                     break;
-                case DrawingOps.OP_Origin:
+                case DrawingOps.doGetOrigin:
                     BeginInvoke(new MethodInvoker(this.GetOrigin));
                     break;
-                case DrawingOps.OP_Rotate:
+                case DrawingOps.doRotate:
                     BeginInvoke(new MethodInvoker(this.RotateMainDrawing));
                     break;
                 default:

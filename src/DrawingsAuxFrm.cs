@@ -11,16 +11,16 @@ using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.vdPrimaries;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Generics;
-using laylib = exnLib;
-using laylib2 = exnDrawings;
-using exnLib;
+using laylib = bririzoLib;
+using laylib2 = bririzoDrawings;
+using bririzoLib;
 using VectorDraw.Geometry;
 
 namespace renleVio
 {
 	public class DrawingsAuxFrm : ilForm
 	{
-		exnLib.IProjectDomainExt m_Proj;
+		bririzoLib.IProjectDomainExt m_Proj;
 
 		protected laylib.toXtraTab xtDrawings;
 		private DevExpress.XtraBars.BarManager bmDrawingsAuxFrm;
@@ -506,7 +506,7 @@ namespace renleVio
 			m_Doc.PolarTrack= !disable;
 			m_Doc.PolarTrackLock=  m_Doc.PolarTrack;
 			m_Doc.PolarTrackDispProps.SetOffsetXY(10, 30);
-			double angle= isOn?exnLib.MeasurementSettings.MsrmntSettings.PolarTrackAngle :1.0/3600;
+			double angle= isOn?bririzoLib.MeasurementSettings.MsrmntSettings.PolarTrackAngle :1.0/3600;
 			m_Doc.PolarTrackAngle=  Globals.DegreesToRadians(angle);
 
 		}

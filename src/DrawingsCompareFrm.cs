@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
-using exnLib;
+using bririzoLib;
 using ILVSLib;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.WinMessages;

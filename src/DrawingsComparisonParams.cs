@@ -1,6 +1,6 @@
 using System;
-using exnDrawings;
-using exnLib;
+using bririzoDrawings;
+using bririzoLib;
 using VectorDraw.Geometry;
 
 namespace renleVio

@@ -15,9 +15,9 @@ using VectorDraw.Professional.vdPrimaries;
 using vdControls;
 using VectorDraw.Professional.ActionUtilities;
 using System.Drawing;
-using exnLib;
-using exnDrawings;
-using exnMsrmntsBase;
+using bririzoLib;
+using bririzoDrawings;
+using bririzoMsrmntsBase;
 using ILVSLib;
 
 namespace renleVio

@@ -1,0 +1,36 @@
+using System;
+using System.Data;
+using System.Windows.Forms;
+using bririzoLib;
+
+namespace renleVio
+{
+    static class Program
+    {
+        /// <summary>
+        /// Loads the project file, shows the main window and opens the project's sheets in tabs.
+        /// </summary>
+        public static ProjectMainFrm Start(string projectFile)
+        {
+            ProjectDomain proj = new ProjectDomain(projectFile);
+            ProjectMainFrm mainFrm = new ProjectMainFrm(proj);
+            mainFrm.Show();
+            foreach (DataRow row in proj.Sheets.Select("", "SheetTitle"))
+                MsrmntsBaseUIIntfc.OpenSheet(proj, row["SheetGID"].ToString(), false, DrawingOperationMode.D_UNDEFINED);
+            return mainFrm;
+        }
+
+        [STAThread]
+        static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            if (args.Length != 1)
+            {
+                MessageBox.Show("Usage: renleVio <project file>", "renleVio");
+                return;
+            }
+            Application.Run(Start(args[0]));
+        }
+    }
+}
