@@ -5,7 +5,7 @@ using bririzoLib;
 
 namespace renleVio
 {
-    static class Program
+    public static class Program
     {
         /// <summary>
         /// Loads the project file, shows the main window and opens the project's sheets in tabs.
@@ -15,7 +15,7 @@ namespace renleVio
             ProjectDomain proj = new ProjectDomain(projectFile);
             ProjectMainFrm mainFrm = new ProjectMainFrm(proj);
             mainFrm.Show();
-            foreach (DataRow row in proj.Sheets.Select("", "SheetTitle"))
+            foreach (DataRow row in proj.Sheets.Select())
                 MsrmntsBaseUIIntfc.OpenSheet(proj, row["SheetGID"].ToString(), false, DrawingOperationMode.D_UNDEFINED);
             return mainFrm;
         }

@@ -65,8 +65,8 @@ namespace renleVio
         public IDocMsrmnts2dCtrl CurDocCtrl { get { return ActiveDocumentCtrl as IDocMsrmnts2dCtrl; } }
 
         /// <summary>
-        /// The open sheets are saved and unlocked, the project is told it closes and its file is
-        /// written.
+        /// The open sheets are saved, unlocked and taken off the notification bus, the project is
+        /// told it closes and its file is written.
         /// </summary>
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
@@ -76,8 +76,10 @@ namespace renleVio
             foreach (DevExpress.XtraTab.XtraTabPage page in m_DocsContainer.TabPages)
             {
                 DocCtrl docCtrl = m_DocsContainer.FormInTabPage(page) as DocCtrl;
-                if (docCtrl != null && docCtrl.vdDoc != null)
+                if (docCtrl == null) continue;
+                if (docCtrl.vdDoc != null)
                     m_Proj.Services.UnLockSheet(m_Proj.ProjGID, new Guid(vdDocumentExt.DrawingGID(docCtrl.vdDoc)), new Guid(docCtrl.SheetGID));
+                NotificationsManager.RemoveFromListenersAndDispose(docCtrl);
             }
             NotificationsManager.SendNotification(new ProjectDomainNotificationMessage(ProjectDomainNotificationCode.Close, m_Proj.ProjGID, null));
             m_Proj.Save();

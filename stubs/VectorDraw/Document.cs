@@ -90,7 +90,7 @@ namespace VectorDraw.Professional.vdObjects
 
         internal vdColor Copy() { return new vdColor { m_Color = m_Color, m_ByLayer = m_ByLayer }; }
 
-        public override string ToString() { return m_ByLayer ? "ByLayer" : ColorTranslator.ToHtml(m_Color); }
+        public override string ToString() { return m_ByLayer ? "ByLayer" : string.Format("#{0:X2}{1:X2}{2:X2}", m_Color.R, m_Color.G, m_Color.B); }
     }
 
     public partial class vdPalette

@@ -276,6 +276,8 @@ namespace VectorDraw.Serialize
             sb.AppendLine("Page listing");
             sb.AppendLine("Document: " + (string.IsNullOrEmpty(doc.FileName) ? "(untitled)" : doc.FileName));
             sb.AppendLine(string.Format(Inv, "View: {0}, {1}, center {2}, size {3:R}", doc.CommandAction.ViewName, doc.CommandAction.RenderMode, doc.ViewCenter, doc.ViewSize));
+            var shownBlocks = doc.Model.Entities.OfType<VectorDraw.Professional.vdFigures.vdInsert>()
+                .Where(i => i.IsVisible && i.Block != null).Select(i => i.Block).Distinct().ToList();
             foreach (vdLayer lr in doc.Layers)
             {
                 if (lr.Deleted) continue;
@@ -283,6 +285,9 @@ namespace VectorDraw.Serialize
                 if (lr.Frozen) continue;
                 foreach (vdFigure f in doc.Model.Entities.Where(f => f.Layer == lr && !f.Deleted))
                     sb.AppendLine(string.Format(Inv, "  #{0} {1} color {2}", f.Id, f, f.PenColor));
+                foreach (vdBlock b in shownBlocks)
+                    foreach (vdFigure f in b.Entities.Where(f => f.Layer == lr && !f.Deleted))
+                        sb.AppendLine(string.Format(Inv, "  #{0} {1} color {2} (in block '{3}')", f.Id, f, f.PenColor, b.Name));
             }
             File.WriteAllText(file, sb.ToString());
             return file;
