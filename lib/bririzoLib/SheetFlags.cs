@@ -34,8 +34,6 @@ namespace bririzoLib
 
         public bool IsBW { get; private set; }
 
-        public IList<string> HiddenLayers { get { return m_HiddenLayers.AsReadOnly(); } }
-
         /// <summary>
         /// The flags of the sheet, read from its row (none set when the row has none).
         /// </summary>

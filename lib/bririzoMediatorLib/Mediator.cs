@@ -33,11 +33,6 @@ namespace bririzoMediatorLib
             if (!m_Intfcs.Contains(intfc)) m_Intfcs.Add(intfc);
         }
 
-        public void UnregisterIntfc(MediatorIntfc intfc)
-        {
-            m_Intfcs.Remove(intfc);
-        }
-
         /// <summary>
         /// The first non-null answer of the registered interfaces, or null when none answers.
         /// </summary>
@@ -58,8 +53,6 @@ namespace bririzoMediatorLib
     public abstract class MediatorIntfc
     {
         protected MediatorBase m_Mediator;
-
-        public MediatorBase Mediator { get { return m_Mediator; } }
 
         protected MediatorIntfc(MediatorBase mediatorBase)
         {

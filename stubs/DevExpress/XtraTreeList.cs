@@ -147,7 +147,6 @@ namespace DevExpress.XtraTreeList
         public TreeListMultiSelection Selection { get; private set; }
         public RepositoryItemCollection RepositoryItems { get; } = new RepositoryItemCollection();
         public string KeyFieldName { get; set; } = "";
-        public string ParentFieldName { get; set; } = "";
         public TreeListOptionsMenu OptionsMenu { get; } = new TreeListOptionsMenu();
         public TreeListOptionsNavigation OptionsNavigation { get; } = new TreeListOptionsNavigation();
         public TreeListOptionsSelection OptionsSelection { get; } = new TreeListOptionsSelection();
@@ -200,13 +199,6 @@ namespace DevExpress.XtraTreeList
         {
             return AppendNode(nodeData, FindNodeByID(parentNodeId));
         }
-
-        public void DeleteNode(TreeListNode node)
-        {
-            if (node != null) (node.ParentNode != null ? node.ParentNode.Nodes : Nodes).Remove(node);
-        }
-
-        public void ClearNodes() { Nodes.Clear(); }
 
         // The node whose key field (KeyFieldName) holds the value.
         public TreeListNode FindNodeByKeyID(object keyID)
@@ -356,7 +348,6 @@ namespace DevExpress.XtraTreeList.Nodes
         public TreeListNodes Nodes { get; private set; }
         public object Tag { get; set; }
         public bool Checked { get; set; }
-        public bool HasChildren { get { return Nodes.Count > 0; } }
         public int Level { get { return ParentNode == null ? 0 : ParentNode.Level + 1; } }
 
         public bool Expanded
@@ -413,7 +404,6 @@ namespace DevExpress.XtraTreeList.Nodes
 
         public int Count { get { return m_Nodes.Count; } }
         public TreeListNode this[int index] { get { return m_Nodes[index]; } }
-        public TreeListNode FirstNode { get { return m_Nodes.Count > 0 ? m_Nodes[0] : null; } }
 
         internal void Add(TreeListNode node)
         {
@@ -459,9 +449,7 @@ namespace DevExpress.XtraTreeList.Columns
         public string Name { get; set; } = "";
         public string FieldName { get; set; } = "";
         public int Width { get; set; } = 75;
-        public RepositoryItem ColumnEdit { get; set; }
         public TreeListOptionsColumn OptionsColumn { get; } = new TreeListOptionsColumn();
-        public int AbsoluteIndex { get { return TreeList == null ? -1 : TreeList.Columns.IndexOf(this); } }
 
         public string Caption { get { return m_Caption; } set { m_Caption = value; Changed(); } }
 
@@ -492,13 +480,6 @@ namespace DevExpress.XtraTreeList.Columns
         public TreeListColumn Add()
         {
             TreeListColumn c = new TreeListColumn();
-            Add(c);
-            return c;
-        }
-
-        public TreeListColumn AddField(string fieldName)
-        {
-            TreeListColumn c = new TreeListColumn() { FieldName = fieldName };
             Add(c);
             return c;
         }

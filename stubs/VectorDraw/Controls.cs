@@ -157,13 +157,10 @@ namespace VectorDraw.Professional.vdCommandLine
     public partial class CommandLine : TextBox
     {
         readonly Func<vdDocument> m_Doc;
-        readonly List<string> m_History = new List<string>();
 
         internal CommandLine(Func<vdDocument> doc) { m_Doc = doc; }
 
         public event CommandExecuteEventHandler CommandExecute;
-
-        internal IList<string> History { get { return m_History; } }
 
         protected override bool IsInputKey(Keys keyData)
         {
@@ -176,7 +173,6 @@ namespace VectorDraw.Professional.vdCommandLine
             {
                 string line = e.KeyCode == Keys.Enter ? Text : "Esc";
                 Text = "";
-                m_History.Add(line);
                 vdDocument doc = m_Doc();
                 if (doc != null) doc.SendCommandActionString(line);
                 e.Handled = true;
