@@ -25,9 +25,9 @@ namespace renleVio
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            if (args.Length != 1)
+            if (args.Length == 0)
             {
-                MessageBox.Show("Usage: renleVio <project file>", "renleVio");
+                MessageBox.Show("Usage: renleVio <project file> [DEVMODE]", "renleVio");
                 return;
             }
             Application.Run(Start(args[0]));
