@@ -13,18 +13,18 @@ using ILVSLib.Notifications;
 namespace renleVio.Tests
 {
     /// <summary>
-    /// A copy of the test project (Data/) in a folder of its own, opened as Program opens it, with
-    /// a listener that keeps every message sent on the bus.
+    /// A copy of the sample project (data/sample, copied to Data/) in a folder of its own, opened
+    /// as Program opens it, with a listener that keeps every message sent on the bus.
     /// </summary>
     sealed class TestProject : IDisposable, INotificationClient
     {
         public readonly string FileName;
-        public readonly ProjectMainFrm MainFrm;
+        public ProjectMainFrm MainFrm { get; private set; }
         public readonly List<INotificationMessage> Messages = new List<INotificationMessage>();
 
         /// <summary>
-        /// With start the project starts through Program.Start (all sheets open); otherwise only
-        /// the main window is shown. prepare may change the project file's data first.
+        /// With start the project starts through Program.Start (all sheets open, a dialog on the way
+        /// cancelled); otherwise only the main window is shown. prepare may change the project file's data first.
         /// </summary>
         public TestProject(bool start = false, Action<System.Data.DataSet> prepare = null)
         {
@@ -32,7 +32,7 @@ namespace renleVio.Tests
             Directory.CreateDirectory(folder);
             foreach (string f in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data")))
                 File.Copy(f, Path.Combine(folder, Path.GetFileName(f)));
-            FileName = Path.Combine(folder, "Test.prj.xml");
+            FileName = Path.Combine(folder, "Sample.prj.xml");
             if (prepare != null)
             {
                 var ds = new System.Data.DataSet();
@@ -42,7 +42,7 @@ namespace renleVio.Tests
             }
             NotificationsManager.AddNotificationClient(this);
             if (start)
-                MainFrm = Program.Start(FileName);
+                Answer(DialogResult.Cancel, () => MainFrm = Program.Start(FileName));
             else
             {
                 MainFrm = new ProjectMainFrm(new ProjectDomain(FileName));
@@ -82,9 +82,10 @@ namespace renleVio.Tests
         public IEnumerable<T> Sent<T>() { return Messages.OfType<T>(); }
 
         /// <summary>
-        /// Runs action and closes each modal dialog it opens with result; the dialogs' captions.
+        /// Runs action and closes each modal dialog it opens with result, after fill (if any) has
+        /// set its editors; the dialogs' captions.
         /// </summary>
-        public static List<string> Answer(DialogResult result, Action action)
+        public static List<string> Answer(DialogResult result, Action action, Action<Form> fill = null)
         {
             var captions = new List<string>();
             var timer = new Timer { Interval = 50 };
@@ -94,6 +95,7 @@ namespace renleVio.Tests
                     if (f.Modal)
                     {
                         captions.Add(f.Text);
+                        if (fill != null) fill(f);
                         f.DialogResult = result;
                     }
             };
