@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using VectorDraw.Professional.Constants;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
@@ -144,11 +145,28 @@ namespace bririzoMsrmntsBase
         }
 
         /// <summary>
-        /// Builds the 3D objects of the measurement (measurement kinds give their own).
+        /// Builds the 3D objects of the measurement (measurement kinds give their own): copies of
+        /// the layer's figures go on the layer FacesLayer_ + the layer's name, a closed polyline as
+        /// a face there, and the polyline itself goes into polysToHide. The project holds no
+        /// height, so the base extrudes nothing.
         /// </summary>
         public virtual void Prepare3dObjects(vdLayer layer, List<vdPolyline> polysToHide)
         {
-            throw new NotImplementedException();
+            vdDocument doc = layer.Document;
+            vdLayer faces = doc.Layers.FindName("FacesLayer_" + layer.Name);
+            if (faces == null)
+            {
+                faces = doc.Layers.Add("FacesLayer_" + layer.Name);
+                faces.PenColor = new vdColor(layer.PenColor.SystemColor);
+            }
+            foreach (vdFigure fig in layer.GetReferenceObjects())
+            {
+                vdFigure copy = fig.Clone();
+                copy.Layer = faces;
+                doc.Model.Entities.AddItem(copy);
+                vdPolyline pl = fig as vdPolyline;
+                if (pl != null && pl.Flag == VdConstPlineFlag.PlFlagCLOSE) polysToHide.Add(pl);
+            }
         }
 
         static bool Contains(IEnumerable<vdLayer> layers, vdLayer layer)
