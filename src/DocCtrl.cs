@@ -993,6 +993,8 @@ namespace renleVio
             this.bbiZoomExtents.Enabled = true;
             this.bbiPolarTrackLock.Enabled = true;
             this.bbiOsnaps.Enabled = true;
+            // F3 (its shortcut) toggles the osnaps in every state, as in the drawing's own keys.
+            this.bbiDisableOsnaps.Enabled = true;
             this.bbiProgress.Enabled = true;
             this.bbiProgressText.Enabled = true;
             this.bsiExclamation__SheetIsRO.Enabled = true;

@@ -65,6 +65,17 @@ namespace renleVio
         public IDocMsrmnts2dCtrl CurDocCtrl { get { return ActiveDocumentCtrl as IDocMsrmnts2dCtrl; } }
 
         /// <summary>
+        /// The keys go to the active sheet first (DocCtrl.DoDocEvent); a key the sheet takes goes
+        /// no further.
+        /// </summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            DocCtrl docCtrl = ActiveDocumentCtrl as DocCtrl;
+            if (docCtrl != null && docCtrl.DoDocEvent(new KeyEventArgs(keyData))) return true;
+            return base.ProcessCmdKey(ref msg, keyData);
+        }
+
+        /// <summary>
         /// The open sheets are saved, unlocked and taken off the notification bus, the project is
         /// told it closes and its file is written.
         /// </summary>

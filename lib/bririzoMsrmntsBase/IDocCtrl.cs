@@ -1,3 +1,5 @@
+using VectorDraw.Professional.vdObjects;
+
 namespace bririzoMsrmntsBase
 {
     /// <summary>
@@ -6,6 +8,9 @@ namespace bririzoMsrmntsBase
     public interface IDocCtrl
     {
         bool FrmIsReadOnly { get; set; }
+        vdDocument vdDoc { get; }
+        /// <summary>Writes the sheet document to the project, unless the sheet is read-only.</summary>
+        void SaveDoc();
     }
 
     /// <summary>

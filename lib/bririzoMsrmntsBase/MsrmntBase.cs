@@ -104,6 +104,7 @@ namespace bririzoMsrmntsBase
         /// </summary>
         public virtual void Delete(bool saveDoc, IAction action)
         {
+            Layer = CurLayer();
             vdDocument doc = Layer.Document;
             m_DeletedFigures = new List<vdFigure>(Layer.GetReferenceObjects());
             // The active layer cannot go: layer 0 takes its place.
@@ -124,6 +125,10 @@ namespace bririzoMsrmntsBase
         /// </summary>
         public virtual void Restore()
         {
+            // A reload may have brought the layer back with its figures.
+            vdLayer layer = CurLayer();
+            if (layer != Layer) m_DeletedFigures = null;
+            Layer = layer;
             vdDocument doc = Layer.Document;
             if (!Contains(doc.Layers, Layer)) doc.Layers.AddItem(Layer);
             Layer.Deleted = false;
@@ -173,8 +178,31 @@ namespace bririzoMsrmntsBase
             row["MSRMNTType"] = MsrmntType;
         }
 
+        /// <summary>
+        /// The document's layer with the measurement's MSRMNTGID (a reload of the sheet replaces
+        /// the layers), or the layer it was made from when the document has none.
+        /// </summary>
+        vdLayer CurLayer()
+        {
+            return vdDocumentExt.GetMeasurementLayer(Layer.Document, MSRMNTGID.ToString()) ?? Layer;
+        }
+
+        /// <summary>
+        /// Saves the sheet document through the sheet control that shows it (DocCtrl.SaveDoc leaves
+        /// read-only sheets alone); a document no control shows is written directly.
+        /// </summary>
         void SaveDoc()
         {
+            toXtraTab docs = m_Proj.ProjUI.DocsContainer;
+            foreach (DevExpress.XtraTab.XtraTabPage page in docs.TabPages)
+            {
+                IDocCtrl docCtrl = docs.FormInTabPage(page) as IDocCtrl;
+                if (docCtrl != null && docCtrl.vdDoc == Layer.Document)
+                {
+                    docCtrl.SaveDoc();
+                    return;
+                }
+            }
             m_Proj.ProjectDrawingsManagement.DocToDB(SheetGID, Layer.Document, null);
         }
 
