@@ -84,6 +84,12 @@ namespace renleVio
                     return operationMode;
                 case ProjMdtrActions.GetIMsrmntBase:
                     return MsrmntBase.GetMeasurement(m_Proj, prms as vdLayer, m_Proj.OperationId);
+                case ProjMdtrActions.RotateDrawing:
+                    // The main insert takes the angle; its scale stays.
+                    var rotatePrms = (bririzoDrawings.RotateDrawingPrms)prms;
+                    var drng = vdDocumentExt.MainDrawing(rotatePrms.sheetDoc);
+                    if (drng != null) vdDocumentExt.AdjustDrawing(rotatePrms.sheetDoc, drng.Xscale, drng.Yscale, rotatePrms.angleInDegrees, null, null, false);
+                    return true;
             }
             return null;
         }

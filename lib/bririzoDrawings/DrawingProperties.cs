@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Globalization;
+using System.Windows.Forms;
+using bririzoMediatorLib;
+using ILVSLib;
+using ILVSLib.Notifications;
 using VectorDraw.Geometry;
 using VectorDraw.Professional.vdObjects;
 using bririzoLib;
@@ -144,12 +148,18 @@ namespace bririzoDrawings
             return DrawingType.dtVector;
         }
 
-        static string SheetTitleOf(IProjectDomainExt proj, string sheetGID)
+        static DataRow SheetRow(IProjectDomainExt proj, string sheetGID)
         {
             foreach (DataRow row in proj.Sheets.Rows)
                 if (row.RowState != DataRowState.Deleted && string.Equals(row["SheetGID"].ToString(), sheetGID, StringComparison.OrdinalIgnoreCase))
-                    return row["SheetTitle"].ToString();
-            return "";
+                    return row;
+            return null;
+        }
+
+        static string SheetTitleOf(IProjectDomainExt proj, string sheetGID)
+        {
+            DataRow row = SheetRow(proj, sheetGID);
+            return row != null ? row["SheetTitle"].ToString() : "";
         }
 
         /// <summary>
@@ -182,11 +192,50 @@ namespace bririzoDrawings
         }
 
         /// <summary>
-        /// Shows the drawing properties dialog; dlgParams is "DrawingGID=..;SheetGID=..;MsgCode=..".
+        /// Shows the drawing properties dialog; dlgParams is "DrawingGID=..;SheetGID=..;MsgCode=..":
+        /// with a SheetGID the sheet's title is edited too, MsgCode=1 shows NewVectorDocMsg. OK
+        /// stores the values (the title into the sheet's row), tells the drawing's open sheets
+        /// what changed and returns true; Cancel stores nothing and returns false.
         /// </summary>
-        public static void Edit(Guid operationId, IProjectDomainExt proj, string dlgParams)
+        public static bool Edit(Guid operationId, IProjectDomainExt proj, string dlgParams)
         {
-            throw new NotImplementedException();
+            string drawingGID = ilLIB.ReadToken("DrawingGID", dlgParams, ";");
+            string sheetGID = ilLIB.ReadToken("SheetGID", dlgParams, ";");
+            DrawingType drawingType = TypeOfDrawing(proj, drawingGID);
+            IDrawingProperties old = Get(proj, drawingGID, sheetGID);
+            var props = new DrawingProperties(drawingType);
+            props.CopyFrom(old);
+
+            // The named scales are those of a sheet of this drawing's type.
+            var typeDoc = new vdDocument();
+            typeDoc.SetXProp(vdDocumentExt.DrawingTypeProp, (int)drawingType);
+            string message = ilLIB.ReadToken("MsgCode", dlgParams, ";") == "1" ? ILStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc("NewVectorDocMsg") : "";
+            using (var frm = new DrawingPropertiesFrm(operationId, props, props.GetDrawingScale(typeDoc), sheetGID != "", message))
+            {
+                if (frm.ShowDialog() != DialogResult.OK) return false;
+                frm.GetValues(props);
+            }
+            props.Store(proj, drawingGID);
+
+            SheetNotificationMessageCode code = SheetNotificationMessageCode.None;
+            if (old.ScaleSpec.ToString() != props.ScaleSpec.ToString()) code |= SheetNotificationMessageCode.ScaleChanged;
+            if (old.RotationAngle != props.RotationAngle) code |= SheetNotificationMessageCode.RotationAngleChanged;
+            // Axes and dimensions are redrawn in place when the drawing moved under them.
+            bool moved = code != SheetNotificationMessageCode.None;
+            if (moved || old.ShowOriginAxes != props.ShowOriginAxes || old.OriginX != props.OriginX || old.OriginY != props.OriginY)
+                code |= SheetNotificationMessageCode.ShowOriginAxes;
+            if (moved || old.ShowScaleDimensions != props.ShowScaleDimensions) code |= SheetNotificationMessageCode.ShowScaleDimensions;
+            if (old.BackgroundColor.ToArgb() != props.BackgroundColor.ToArgb()) code |= SheetNotificationMessageCode.BackgroundColorChanged;
+            if (code != SheetNotificationMessageCode.None)
+                NotificationsManager.SendNotification(new SheetNotificationMessage(code, proj.ProjGID, new SheetSpecNtfMsg() { DrawingId = new Guid(drawingGID) }));
+
+            DataRow sheet = sheetGID != "" ? SheetRow(proj, sheetGID) : null;
+            if (sheet != null && props.SheetTitle != "" && props.SheetTitle != old.SheetTitle)
+            {
+                sheet["SheetTitle"] = props.SheetTitle;
+                NotificationsManager.SendNotification(new SheetNotificationMessage(SheetNotificationMessageCode.SheetTitleChanged, proj.ProjGID, new SheetSpecNtfMsg() { SheetId = new Guid(sheetGID) }));
+            }
+            return true;
         }
 
         /// <summary>

@@ -38,6 +38,17 @@ namespace bririzoLib
             gPoint o = ins.Block != null ? ins.Block.Origin : new gPoint();
             return new gPoint(rx / ins.Xscale + o.x, ry / ins.Yscale + o.y, pt.z - ins.InsertionPoint.z + o.z);
         }
+
+        /// <summary>
+        /// A point in the coordinates of the insert's block in world coordinates.
+        /// </summary>
+        internal static gPoint BlockToWorld(vdInsert ins, gPoint pt)
+        {
+            gPoint o = ins.Block != null ? ins.Block.Origin : new gPoint();
+            double x = (pt.x - o.x) * ins.Xscale, y = (pt.y - o.y) * ins.Yscale;
+            double c = Math.Cos(ins.Rotation), s = Math.Sin(ins.Rotation);
+            return new gPoint(ins.InsertionPoint.x + x * c - y * s, ins.InsertionPoint.y + x * s + y * c, pt.z - o.z + ins.InsertionPoint.z);
+        }
     }
 
     /// <summary>

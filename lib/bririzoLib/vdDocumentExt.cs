@@ -272,8 +272,8 @@ namespace bririzoLib
         #region special figures
         /// <summary>
         /// Draws the origin axes of the sheet's drawing on the OriginAxes layer (two arrows from the
-        /// origin, a fifth of the shorter side of the drawing long) when its properties ask for
-        /// them; earlier axes are removed.
+        /// origin along the drawing's x and y, a fifth of the shorter side of the drawing long,
+        /// placed through the main insert) when its properties ask for them; earlier axes are removed.
         /// </summary>
         public static void DrawOriginAxes(vdDocument doc, IProjectDomainExt proj)
         {
@@ -295,13 +295,14 @@ namespace bririzoLib
             if (len <= 0) return;
             vdLayer lr = SpecialLayer(doc, SpecialLayers.OriginAxes);
             gPoint o = new gPoint(props.OriginX, props.OriginY, 0);
-            AddArrow(doc, lr, o, new gPoint(o.x + len, o.y, 0), Color.Red);
-            AddArrow(doc, lr, o, new gPoint(o.x, o.y + len, 0), Color.Red);
+            AddArrow(doc, lr, OnSheet(doc, o), OnSheet(doc, new gPoint(o.x + len, o.y, 0)), Color.Red);
+            AddArrow(doc, lr, OnSheet(doc, o), OnSheet(doc, new gPoint(o.x, o.y + len, 0)), Color.Red);
         }
 
         /// <summary>
         /// Draws the scale dimension of the sheet's drawing (between the two points its scale was
-        /// set on, with the scale length as text) on the ScaleDimensions layer when its properties
+        /// set on, placed through the main insert, with the scale length as text) on the
+        /// ScaleDimensions layer when its properties
         /// ask for it; earlier ones are removed. With redraw the document is redrawn.
         /// </summary>
         public static void DrawScaleDimensions(vdDocument doc, IProjectDomainExt proj, bool redraw)
@@ -319,7 +320,7 @@ namespace bririzoLib
             if (props != null && props.ShowScaleDimensions && props.ScaleStartPt != null && props.ScaleEndPt != null
                 && !props.ScaleStartPt.IsEqual(props.ScaleEndPt, 1e-9))
             {
-                vdDimension dim = LineDim4Scale(doc, props.ScaleStartPt, props.ScaleEndPt);
+                vdDimension dim = LineDim4Scale(doc, OnSheet(doc, props.ScaleStartPt), OnSheet(doc, props.ScaleEndPt));
                 dim.Layer = SpecialLayer(doc, SpecialLayers.ScaleDimensions);
                 dim.dimText = props.ScaleLength.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 doc.Model.Entities.AddItem(dim);
@@ -355,10 +356,23 @@ namespace bririzoLib
             return lr;
         }
 
+        /// <summary>
+        /// The box of the drawing in its own coordinates (the main insert's block).
+        /// </summary>
         static Box DrawingBox(vdDocument doc)
         {
             vdInsert main = MainDrawing(doc);
-            return main != null ? main.BoundingBox : doc.Model.Entities.GetBoundingBox(true, false);
+            return main != null && main.Block != null ? main.Block.Entities.GetBoundingBox(true, false) : doc.Model.Entities.GetBoundingBox(true, false);
+        }
+
+        /// <summary>
+        /// A point of the drawing in the sheet's coordinates: placed by the main insert (as is
+        /// without one).
+        /// </summary>
+        static gPoint OnSheet(vdDocument doc, gPoint p)
+        {
+            vdInsert main = MainDrawing(doc);
+            return main != null ? vdInsertExt.BlockToWorld(main, p) : new gPoint(p);
         }
 
         static void AddArrow(vdDocument doc, vdLayer lr, gPoint p1, gPoint p2, Color color)

@@ -19,7 +19,7 @@ namespace renleVio.Tests
         {
             using (var t = new TestProject(start: true))
             {
-                Assert.Equal(new[] { "Walls", "Openings" }, t.MainFrm.DocsContainer.TabPages.Cast<TabPage>().Select(p => p.Text));
+                Assert.Equal(new[] { "Rooms", "Walls", "Openings" }, t.MainFrm.DocsContainer.TabPages.Cast<TabPage>().Select(p => p.Text));
                 Assert.NotNull(vdDocumentExt.MainDrawing(t.Doc("Walls").vdDoc));
                 Assert.Same(t.Doc("Openings"), t.MainFrm.ActiveDocumentCtrl);
             }
