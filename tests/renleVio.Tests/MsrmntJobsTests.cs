@@ -29,9 +29,9 @@ namespace renleVio.Tests
             return t.Proj.Sheets.Select(string.Format("SheetGID = '{0}'", t.SheetGID("Walls")))[0]["SheetDoc"].ToString();
         }
 
-        static System.Data.DataRowCollection Rows(TestProject t)
+        static System.Data.DataRow[] Rows(TestProject t)
         {
-            return t.Proj.ProjData.Tables["Measurements"].Rows;
+            return t.Proj.ProjData.Tables["Measurements"].Select(string.Format("SheetGID = '{0}'", t.SheetGID("Walls")));
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace renleVio.Tests
                 var copies = doc.vdDoc.Layers.Cast<vdLayer>().Where(lr => !lr.Deleted && lr.Name.StartsWith("North wall (")).ToList();
                 Assert.Equal(2, copies.Count);
                 var ids = copies.Select(lr => lr.MeasurementGID()).ToList();
-                Assert.Equal(4, Rows(t).Count);
+                Assert.Equal(4, Rows(t).Length);
                 Assert.All(ids, id => Assert.NotEqual(NorthWall, id));
                 Assert.NotEqual(ids[0], ids[1]);
                 Assert.All(ids, id => Assert.Contains(Rows(t).Cast<System.Data.DataRow>(), r => r["MSRMNTGID"].ToString() == id));
@@ -109,7 +109,7 @@ namespace renleVio.Tests
                 Assert.Single(TestProject.Answer(DialogResult.Yes, () => deleted = doc.DeleteMeasurement(new Guid(NorthWall), "ConfirmDelete")));
                 Assert.True(deleted);
                 Assert.Null(Layer(doc, NorthWall));
-                Assert.Equal(1, Rows(t).Count);
+                Assert.Equal(1, Rows(t).Length);
             }
         }
 
@@ -122,7 +122,7 @@ namespace renleVio.Tests
                 DocCtrl doc = t.Doc("Walls");
                 Duplicate(doc, "0,0", "1,1", "2,2");
                 Assert.True(Press(t, Keys.Control | Keys.Z));
-                Assert.Equal(2, Rows(t).Count);
+                Assert.Equal(2, Rows(t).Length);
                 Assert.Equal(3, doc.vdDoc.Layers.Cast<vdLayer>().Count(lr => !lr.Deleted));
 
                 Duplicate(doc, "0,0", "1,1");
@@ -133,7 +133,7 @@ namespace renleVio.Tests
 
                 Assert.True(Press(t, Keys.Control | Keys.Z));
                 Assert.Null(Layer(doc, id));
-                Assert.Equal(2, Rows(t).Count);
+                Assert.Equal(2, Rows(t).Length);
                 Assert.Equal(4, doc.vdDoc.Model.Entities.Cast<vdFigure>().Count(f => !f.Deleted && f.Layer.IsMeasurementLayer()));
                 Assert.DoesNotContain(id, SheetDoc(t));
             }
