@@ -82,6 +82,7 @@ namespace renleVio
             this.riVisible});
 			this.tlMain.Size = new System.Drawing.Size(375, 192);
 			this.tlMain.TabIndex = 5;
+			this.tlMain.MouseDown += new System.Windows.Forms.MouseEventHandler(this.TreeList_MouseDown);
 			// 
 			// riColor
 			// 

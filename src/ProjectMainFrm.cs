@@ -32,6 +32,13 @@ namespace renleVio
             Controls.Add(m_DocsContainer);
             TreeCtrl = new Base2dTreeCtrl(this) { Dock = DockStyle.Left, Width = 250 };
             Controls.Add(TreeCtrl);
+            // The tree panel lists the project's sheets, keyed by their Guids, the title shown.
+            TreeCtrl.TreeList.KeyFieldName = "SheetGID";
+            TreeCtrl.TreeList.Columns.AddRange(new[] { new DevExpress.XtraTreeList.Columns.TreeListColumn() { Name = "colSheetGID", FieldName = "SheetGID" },
+                new DevExpress.XtraTreeList.Columns.TreeListColumn() { Name = "colSheetTitle", FieldName = "SheetTitle", Caption = ILStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc("SheetTitle"), VisibleIndex = 0 } });
+            foreach (System.Data.DataRow row in m_Proj.Sheets.Rows)
+                TreeCtrl.TreeList.AppendNode(new object[] { new Guid(row["SheetGID"].ToString()), row["SheetTitle"] }, null);
+            Shown += (s, e) => NotificationsManager.SendNotification(new ProjectViewNotificationMessage(ProjectViewNotificationCode.InitializeLayout, m_Proj.ProjGID, null));
             m_DocsContainer.SelectedPageChanged += (s, e) =>
                 NotificationsManager.SendNotification(new ProjectViewNotificationMessage(ProjectViewNotificationCode.SheetActivated, m_Proj.ProjGID, ActiveDocumentCtrl));
         }

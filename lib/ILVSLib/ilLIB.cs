@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -11,6 +12,10 @@ using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Columns;
+using DevExpress.XtraTreeList.Nodes;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using NPOI.SS.Util;
 using ILStandardLIB;
 
 namespace ILVSLib
@@ -142,11 +147,95 @@ namespace ILVSLib
         }
 
         /// <summary>
-        /// Writes the data of the form's controls to a spreadsheet file (job J29).
+        /// Writes the data of the form's controls to a spreadsheet file (job J29): one sheet per
+        /// tree list (the visible columns' captions, then one row per node, children after their
+        /// parent) and one sheet of the editors' names and values. The bar manager's own controls
+        /// are left out.
         /// </summary>
         public static void ExportFormControls(string xlsFilename, Control ctrl, BarManager barManager)
         {
-            throw new NotImplementedException();
+            HSSFWorkbook wb = new HSSFWorkbook();
+            List<KeyValuePair<string, object>> editors = new List<KeyValuePair<string, object>>();
+            ExportControls(wb, ctrl, barManager, editors);
+            ISheet sheet = wb.CreateSheet(XLSSheetName(wb, ctrl.Name));
+            foreach (KeyValuePair<string, object> e in editors)
+            {
+                IRow row = sheet.CreateRow(sheet.PhysicalNumberOfRows);
+                row.CreateCell(0).SetCellValue(e.Key);
+                SetXLSCell(row.CreateCell(1), e.Value);
+            }
+            using (FileStream fs = File.Create(xlsFilename))
+                wb.Write(fs);
+        }
+
+        // Tree lists get a sheet each, editors are gathered; other controls are searched inside.
+        static void ExportControls(IWorkbook wb, Control parent, BarManager barManager, List<KeyValuePair<string, object>> editors)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (barManager != null && c is BarDockControl && barManager.DockControls.Contains((BarDockControl)c))
+                    continue;
+                TreeList tl = c as TreeList;
+                object value = EditorValue(c);
+                if (tl != null)
+                {
+                    List<TreeListColumn> cols = tl.Columns.Where(col => col.Visible).OrderBy(col => col.VisibleIndex).ToList();
+                    ISheet sheet = wb.CreateSheet(XLSSheetName(wb, tl.Name));
+                    IRow header = sheet.CreateRow(0);
+                    for (int i = 0; i < cols.Count; i++)
+                        header.CreateCell(i).SetCellValue(cols[i].Caption);
+                    ExportNodes(sheet, tl.Nodes, cols);
+                }
+                else if (value != null)
+                    editors.Add(new KeyValuePair<string, object>(c.Name, value));
+                else
+                    ExportControls(wb, c, barManager, editors);
+            }
+        }
+
+        static void ExportNodes(ISheet sheet, TreeListNodes nodes, List<TreeListColumn> cols)
+        {
+            foreach (TreeListNode n in nodes)
+            {
+                IRow row = sheet.CreateRow(sheet.PhysicalNumberOfRows);
+                for (int i = 0; i < cols.Count; i++)
+                    SetXLSCell(row.CreateCell(i), n.GetValue(cols[i]));
+                ExportNodes(sheet, n.Nodes, cols);
+            }
+        }
+
+        // The value of an editor, or null when the control is not one.
+        static object EditorValue(Control c)
+        {
+            CheckedListBox clb = c as CheckedListBox;
+            if (clb != null) return string.Join("; ", clb.CheckedItems.Cast<object>().Select(i => clb.GetItemText(i)));
+            if (c is CheckBox) return ((CheckBox)c).Checked;
+            if (c is NumericUpDown) return ((NumericUpDown)c).Value;
+            if (c is TrackBar) return ((TrackBar)c).Value;
+            if (c is TextBoxBase || c is ListControl) return c.Text;
+            return null;
+        }
+
+        // Booleans and numbers are written as such, anything else as its text.
+        static void SetXLSCell(ICell cell, object value)
+        {
+            double d;
+            if (value is bool)
+                cell.SetCellValue((bool)value);
+            else if (value != null && !(value is string) && double.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out d))
+                cell.SetCellValue(d);
+            else
+                cell.SetCellValue(Convert.ToString(value, CultureInfo.InvariantCulture));
+        }
+
+        // A valid sheet name not yet taken in the workbook.
+        static string XLSSheetName(IWorkbook wb, string name)
+        {
+            name = string.IsNullOrEmpty(name) ? "Sheet" : name;
+            string res = WorkbookUtil.CreateSafeSheetName(name);
+            for (int i = 2; wb.GetSheet(res) != null; i++)
+                res = WorkbookUtil.CreateSafeSheetName(name + " " + i);
+            return res;
         }
 
         const string LayoutRoot = @"Software\renleVio\";
