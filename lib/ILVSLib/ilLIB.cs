@@ -186,10 +186,11 @@ namespace ILVSLib
                         header.CreateCell(i).SetCellValue(cols[i].Caption);
                     ExportNodes(sheet, tl.Nodes, cols);
                 }
-                else if (value != null)
-                    editors.Add(new KeyValuePair<string, object>(c.Name, value));
-                else
+                else if (value == null)
                     ExportControls(wb, c, barManager, editors);
+                // Editors with no name are parts of other controls (a property grid's own).
+                else if (!string.IsNullOrEmpty(c.Name))
+                    editors.Add(new KeyValuePair<string, object>(c.Name, value));
             }
         }
 
