@@ -163,6 +163,7 @@ namespace renleVio
                 this.bbiShowPropsWdw.Down = true;
                 this.bbiShowPropsWdw.Visibility = BarItemVisibility.Always;
             }
+            vdfcDoc.SetLayoutStyle(vdFramedControl.LayoutStyle.PropertyGrid, this.bbiShowPropsWdw.Down);
             //-------------------------
             this.bbiRecording.Enabled = false;
 
@@ -748,7 +749,7 @@ namespace renleVio
 
         void Doc_OnAfterModifyObject(object sender, string propertyname)
         {
-            if (ILVSLib.ilLIB.IsEqual(propertyname, "ViewCenter"))
+            if (ILVSLib.ilLIB.IsEqual(propertyname, "ViewCenter") || ILVSLib.ilLIB.IsEqual(propertyname, "ViewSize"))
                 m_AerialView.UpdateAerialView();
             else if ((DrngOperations != null && DrngOperations.FigIsModified(sender as vdFigure, propertyname))
                     ||

@@ -5,6 +5,7 @@ using bririzoLib;
 using bririzoMediatorLib;
 using bririzoMsrmntsBase;
 using HostServices;
+using ILVSLib;
 using ILVSLib.Notifications;
 using VectorDraw.Professional.vdPrimaries;
 
@@ -13,7 +14,7 @@ namespace renleVio
     /// <summary>
     /// An open project: the DataSet of its project file, its services, its UI and its mediator.
     /// </summary>
-    public class ProjectDomain : IProjectDomainExt
+    public class ProjectDomain : IProjectDomainExt, INotificationClient
     {
         readonly string m_FileName;
         readonly MediatorBase m_Mediator = new MediatorBase();
@@ -33,6 +34,7 @@ namespace renleVio
             // factories and drawing actions.
             new MsrmntsBaseUIIntfc(m_Mediator, this);
             new ProjMdtrIntfc(m_Mediator, this);
+            NotificationsManager.AddNotificationClient(this);
         }
 
         public Guid ProjGID { get; private set; }
@@ -56,6 +58,28 @@ namespace renleVio
         public void Save()
         {
             ProjData.WriteXml(m_FileName, XmlWriteMode.WriteSchema);
+        }
+
+        public Guid NtfctnClientId { get { return ProjGID; } }
+        public Guid NtfctnGroupId { get { return ProjGID; } }
+        public NotificationClientClass NtfctnClass { get { return NotificationClientClass.All; } }
+
+        /// <summary>
+        /// SaveDrawing saves the open sheets (SaveDoc leaves read-only ones unwritten); Close takes
+        /// the project off the bus.
+        /// </summary>
+        public bool HandleNotification(INotificationMessage message)
+        {
+            ProjectDomainNotificationMessage msg = message as ProjectDomainNotificationMessage;
+            if (msg != null && msg.Code == ProjectDomainNotificationCode.SaveDrawing && ProjUI != null)
+                foreach (DevExpress.XtraTab.XtraTabPage page in ProjUI.DocsContainer.TabPages)
+                {
+                    DocCtrl docCtrl = ProjUI.DocsContainer.FormInTabPage(page) as DocCtrl;
+                    if (docCtrl != null) docCtrl.SaveDoc();
+                }
+            else if (msg != null && msg.Code == ProjectDomainNotificationCode.Close)
+                NotificationsManager.RemoveNotificationClient(this);
+            return true;
         }
     }
 

@@ -568,8 +568,11 @@ namespace bririzoLib
             b.AddPoint(p1);
             b.AddPoint(p2);
             if (b.Width <= 0 && b.Height <= 0) return;
+            // Fitted as zoom extents fits the drawing: the width counts over the view's aspect.
+            System.Windows.Forms.Control c = doc.ActiveLayOut.ActiveActionRender.control;
+            double aspect = (c != null && c.ClientSize.Width > 0 && c.ClientSize.Height > 0) ? (double)c.ClientSize.Width / c.ClientSize.Height : 1.0;
             doc.ViewCenter = b.MidPoint;
-            doc.ViewSize = Math.Max(b.Width, b.Height);
+            doc.ViewSize = Math.Max(b.Height, b.Width / aspect);
             doc.Redraw(true);
         }
 
