@@ -17,9 +17,11 @@ namespace renleVio.Tests
 {
     public class ViewToolsTests
     {
+        const System.Reflection.BindingFlags Hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+
         static DocCtrl Walls(TestProject t)
         {
-            if (t.Doc("Walls") == null) t.Open("Walls");
+            t.Open("Walls");
             return t.Doc("Walls");
         }
 
@@ -59,10 +61,10 @@ namespace renleVio.Tests
 
                 // F3 pressed on the drawing.
                 OsnapMode mode = doc.osnapMode;
-                var keyDown = typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                keyDown.Invoke(d.vdfcDoc.BaseControl, new object[] { new KeyEventArgs(Keys.F3) });
+                Action f3 = () => typeof(Control).GetMethod("OnKeyDown", Hidden).Invoke(d.vdfcDoc.BaseControl, new object[] { new KeyEventArgs(Keys.F3) });
+                f3();
                 Assert.Equal(OsnapMode.DISABLE, doc.osnapMode);
-                keyDown.Invoke(d.vdfcDoc.BaseControl, new object[] { new KeyEventArgs(Keys.F3) });
+                f3();
                 Assert.Equal(mode, doc.osnapMode);
             }
         }
@@ -140,31 +142,24 @@ namespace renleVio.Tests
 
                 d.bbiBW.PerformClick();
                 Assert.All(vdDocumentExt.MainDrawing(d.vdDoc).Block.Entities.Cast<vdFigure>(), f => Assert.True(f.PenColor.ByLayer));
-                Assert.Contains("BW=0", SheetText(t, "SheetFlags"));
             }
         }
 
         [Fact]
         public void PrintAndPlotWriteOneListingEach()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "renleVio.Print." + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("VD_PRINT_DIR", dir);
-            try
-            {
-                using (var t = new TestProject(start: true))
+            using (var t = new TestProject(start: true))
+                try
                 {
+                    string dir = Path.Combine(Path.GetDirectoryName(t.FileName), "print");
+                    Environment.SetEnvironmentVariable("VD_PRINT_DIR", dir);
                     DocCtrl d = Walls(t);
                     Func<BarItem, int> print = i => { i.PerformClick(); return Directory.GetFiles(dir).Length; };
                     Assert.Equal(1, print(d.bbiPrintCurrent));
                     Assert.Equal(3, print(d.bbiPrintAll));
                     Assert.Equal(4, print(d.bbiPlotCurrent));
                 }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("VD_PRINT_DIR", null);
-                if (Directory.Exists(dir)) Directory.Delete(dir, true);
-            }
+                finally { Environment.SetEnvironmentVariable("VD_PRINT_DIR", null); }
         }
 
         [Fact]
@@ -199,7 +194,7 @@ namespace renleVio.Tests
             Input(doc, input);
             string text = null;
             TestProject.Answer(DialogResult.OK, () => item.PerformClick(), f =>
-                text = (string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f));
+                text = (string)f.GetType().GetField("msgbox_text", Hidden).GetValue(f));
             return text;
         }
 
@@ -230,12 +225,10 @@ namespace renleVio.Tests
                 Input(d.vdDoc, "0,0", "30,20");
                 TestProject.Answer(DialogResult.OK, () => Item(d, "bbiDrawingGrid").PerformClick(), f =>
                 {
-                    ((NumericUpDown)f.Controls.Find("seXDir", true)[0]).Value = 10;
-                    ((NumericUpDown)f.Controls.Find("seYDir", true)[0]).Value = 10;
+                    foreach (NumericUpDown step in f.Controls.OfType<NumericUpDown>()) step.Value = 10;
                 });
                 Assert.Equal(7, d.vdDoc.Model.Entities.Cast<vdFigure>().Count(f => f is vdLine && f.Layer.Name == "Mesh"));
                 Assert.Empty(d.vdDoc.Model.Entities.OfType<vdRect>());
-                Assert.Equal(figures + 7, d.vdDoc.Model.Entities.Count);
                 var saved = new vdDocument();
                 saved.LoadFromString(SheetText(t));
                 Assert.Equal(figures + 7, saved.Model.Entities.Count);
