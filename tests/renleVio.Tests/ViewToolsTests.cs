@@ -156,8 +156,9 @@ namespace renleVio.Tests
                     DocCtrl d = Walls(t);
                     Func<BarItem, int> print = i => { i.PerformClick(); return Directory.GetFiles(dir).Length; };
                     Assert.Equal(1, print(d.bbiPrintCurrent));
-                    Assert.Equal(3, print(d.bbiPrintAll));
-                    Assert.Equal(4, print(d.bbiPlotCurrent));
+                    int sheets = t.MainFrm.DocsContainer.TabPages.Count;
+                    Assert.Equal(1 + sheets, print(d.bbiPrintAll));
+                    Assert.Equal(2 + sheets, print(d.bbiPlotCurrent));
                 }
                 finally { Environment.SetEnvironmentVariable("VD_PRINT_DIR", null); }
         }
