@@ -46,6 +46,9 @@ namespace renleVio
             Rotation = source.Rotation;
             StartPt = new gPoint(source.StartPt);
             EndPt = new gPoint(source.EndPt);
+            ScaleLength = source.ScaleLength;
+            ScaleX = source.ScaleX;
+            ScaleY = source.ScaleY;
         }
 
         /// <summary>

@@ -84,6 +84,8 @@ namespace renleVio
                     return operationMode;
                 case ProjMdtrActions.GetIMsrmntBase:
                     return MsrmntBase.GetMeasurement(m_Proj, prms as vdLayer, m_Proj.OperationId);
+                case ProjMdtrActions.SetOverlay:
+                    return DrawingsComparer.SetOverlay(m_Proj, prms as bririzoDrawings.SetOverlayPrms);
             }
             return null;
         }

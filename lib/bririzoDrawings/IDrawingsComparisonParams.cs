@@ -6,5 +6,17 @@ namespace bririzoDrawings
     /// </summary>
     public interface IDrawingsComparisonParams
     {
+        string DrawingPath { get; }
+        int PageNo { get; }
+        double OriginX { get; }
+        double OriginY { get; }
+        double ScaleX { get; }
+        double ScaleY { get; }
+        double Rotation { get; }
+        bool CompareImages { get; }
+        int ImageFixedHeight { get; }
+        int ImageComparisonSensitivity { get; }
+        int VectorComparisonSensitivity { get; }
+        IDrawingProperties DrawingProps { get; }
     }
 }

@@ -1,7 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.InteropServices;
+using Docnet.Core;
+using Docnet.Core.Converters;
+using Docnet.Core.Models;
+using Docnet.Core.Readers;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
 using VectorDraw.Professional.vdPrimaries;
@@ -128,7 +135,7 @@ namespace bririzoLib
 
         /// <summary>
         /// A drawing file into doc: stand-in documents are opened, an image becomes one image
-        /// figure of its size at the origin.
+        /// figure of its size at the origin, and so does page pageNo of a PDF file.
         /// </summary>
         static void LoadDrawingFile(vdDocument doc, string path, int pageNo)
         {
@@ -137,6 +144,9 @@ namespace bririzoLib
                 case DrawingFilesTypes.flVector:
                     doc.Open(path);
                     break;
+                case DrawingFilesTypes.flPDF:
+                    path = PdfPageToImage(path, pageNo);
+                    goto case DrawingFilesTypes.flImage;
                 case DrawingFilesTypes.flImage:
                     doc.LoadFromString(new vdDocument().SaveToString());
                     vdImage img = new vdImage(doc);
@@ -153,10 +163,28 @@ namespace bririzoLib
                     doc.Model.Entities.AddItem(img);
                     doc.FileName = path;
                     break;
-                default:
-                    // PDF pages need a PDF reader, which the program does not have yet.
-                    throw new NotImplementedException();
             }
+        }
+
+        /// <summary>
+        /// Renders page pageNo (from 1) of the PDF file at twice its size in points, on white, to
+        /// a PNG file in the temp folder; returns the PNG's path.
+        /// </summary>
+        static string PdfPageToImage(string path, int pageNo)
+        {
+            string png = Path.Combine(Path.GetTempPath(), "renleVio." + Guid.NewGuid().ToString("N") + ".png");
+            using (IDocReader reader = DocLib.Instance.GetDocReader(path, new PageDimensions(2d)))
+            using (IPageReader page = reader.GetPageReader(pageNo - 1))
+            using (Bitmap bmp = new Bitmap(page.GetPageWidth(), page.GetPageHeight(), PixelFormat.Format32bppArgb))
+            {
+                // Both are B-G-R-A, 4 bytes a pixel, row after row.
+                byte[] bgra = page.GetImage(new NaiveTransparencyRemover(255, 255, 255));
+                BitmapData data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.WriteOnly, bmp.PixelFormat);
+                Marshal.Copy(bgra, 0, data.Scan0, bgra.Length);
+                bmp.UnlockBits(data);
+                bmp.Save(png, ImageFormat.Png);
+            }
+            return png;
         }
 
         /// <summary>

@@ -117,7 +117,8 @@ namespace bririzoLib
 
         /// <summary>
         /// Sets the main drawing's scale and rotation (degrees); a given insertion point moves it
-        /// there and a given block origin becomes the point of the block placed at it.
+        /// there and a given block origin becomes the point of the block placed at it. A scale of 0
+        /// (none set yet) reads as 1.
         /// </summary>
         public static void AdjustDrawing(vdDocument doc, double scaleX, double scaleY, double rotationDeg, gPoint insertionPoint, gPoint blockOrigin, bool redraw)
         {
@@ -125,8 +126,8 @@ namespace bririzoLib
             if (ins == null) return;
             if (blockOrigin != null && ins.Block != null) ins.Block.Origin = new gPoint(blockOrigin);
             if (insertionPoint != null) ins.InsertionPoint = new gPoint(insertionPoint);
-            ins.Xscale = scaleX;
-            ins.Yscale = scaleY;
+            ins.Xscale = scaleX == 0 ? 1 : scaleX;
+            ins.Yscale = scaleY == 0 ? 1 : scaleY;
             ins.Rotation = Globals.DegreesToRadians(rotationDeg);
             ins.Update();
             if (redraw) doc.Redraw(true);
