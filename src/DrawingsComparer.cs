@@ -83,7 +83,7 @@ namespace renleVio
         /// tolerance: the larger side of the original times 10 to the power -sensitivity, so 0
         /// matches any figure of the kind and 9 asks for nearly the same point.
         /// </summary>
-        public static void CompareFigures(vdDocument original, vdDocument modified, int sensitivity)
+        static void CompareFigures(vdDocument original, vdDocument modified, int sensitivity)
         {
             vdInsert a = vdDocumentExt.MainDrawing(original), b = vdDocumentExt.MainDrawing(modified);
             Box box = a.BoundingBox;
@@ -131,9 +131,9 @@ namespace renleVio
         /// Scales both pictures to height pixels (the other one to the size of the first) and
         /// compares them pixel by pixel: a pixel whose colour differs by more than sensitivity in
         /// a channel turns red where the original is darker (removed), green where the other is
-        /// (added). The result becomes the picture of image.
+        /// (added); a dark pixel alike in both turns gray. The result becomes the picture of image.
         /// </summary>
-        public static void CompareImages(vdImage image, vdImage other, int height, int sensitivity)
+        static void CompareImages(vdImage image, vdImage other, int height, int sensitivity)
         {
             using (Bitmap a = Scaled(image.ImageDefinition.FileName, height, 0))
             using (Bitmap b = Scaled(other.ImageDefinition.FileName, height, a.Width))
@@ -144,6 +144,7 @@ namespace renleVio
                         Color ca = a.GetPixel(x, y), cb = b.GetPixel(x, y);
                         if (Math.Max(Math.Abs(ca.R - cb.R), Math.Max(Math.Abs(ca.G - cb.G), Math.Abs(ca.B - cb.B))) > sensitivity)
                             a.SetPixel(x, y, ca.GetBrightness() < cb.GetBrightness() ? Removed : Added);
+                        else if (ca.GetBrightness() < 0.5) a.SetPixel(x, y, Unchanged);
                     }
                 string file = Path.Combine(Path.GetTempPath(), "renleVio." + Guid.NewGuid().ToString("N") + ".png");
                 a.Save(file, ImageFormat.Png);

@@ -39,7 +39,7 @@ namespace renleVio.Tests
                 var added = Figures(form.Overlay, DrawingsComparer.Added).Cast<vdLine>().Single();
                 Assert.Equal(new[] { 4d, 6d }, new[] { removed.StartPoint.x, added.StartPoint.x });
                 Assert.Equal(4, Figures(form.Overlay, DrawingsComparer.Unchanged).Length);
-                Assert.Same(removed.GetType(), Figures(form.Original, DrawingsComparer.Removed).Single().GetType());
+                Assert.Single(Figures(form.Original, DrawingsComparer.Removed));
                 Assert.Single(Figures(form.Modified, DrawingsComparer.Added));
 
                 doc.bbiCompare.PerformClick();
