@@ -114,6 +114,8 @@ namespace renleVio
                     var drng = vdDocumentExt.MainDrawing(rotatePrms.sheetDoc);
                     if (drng != null) vdDocumentExt.AdjustDrawing(rotatePrms.sheetDoc, drng.Xscale, drng.Yscale, rotatePrms.angleInDegrees, null, null, false);
                     return true;
+                case ProjMdtrActions.SetOverlay:
+                    return DrawingsComparer.SetOverlay(m_Proj, prms as bririzoDrawings.SetOverlayPrms);
             }
             return null;
         }
