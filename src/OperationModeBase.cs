@@ -595,10 +595,10 @@ namespace renleVio
     protected bool DoGripMove()
     {
       vdDocument doc = vdDoc;
-      // Without a mouse location no grip can be hit, so the click is treated as a possible
-      // selection instead.
+      // Without a mouse location no grip can be hit, so true lets the click be treated as a
+      // possible selection instead.
       if ((doc.ActiveLayOut.OverAllActiveAction.MouseLocation == null))
-        return false;
+        return true;
       // Grip moving is tried only with no modifier keys, so Shift-clicks always go to selection
       // toggling.
       if (Control.ModifierKeys == Keys.None)
@@ -715,9 +715,9 @@ namespace renleVio
             if ((seg as vdLine).PointOnCurve(pt, false))
             {
               Vertex v = new Vertex(pt);
-              pl.InsertVertex(i, v);
+              pl.InsertVertex(i + 1, v);
               AlcMultilineAction.DoExpand(Proj, null, pl);
-              // Reports i + 2 as the node number for the node now at index i.
+              // Reports i + 2, the node number counted from 1, for the node now at index i + 1.
               UpdateFigureOnNodeChange(pl, i + 2, true);
               break;
             }

@@ -79,7 +79,7 @@ namespace renleVio
             {
                 case ProjMdtrActions.CommonMsrmtsFactoryGet:
                 case ProjMdtrActions.X2dMsrmtsFactoryGet:
-                    OperationModeBase operationMode = new OperationModeBase(prms as DocCtrl);
+                    OperationModeBase operationMode = new MsrmntsOperationMode(prms as DocCtrl);
                     NotificationsManager.AddNotificationClient(operationMode);
                     return operationMode;
                 case ProjMdtrActions.GetIMsrmntBase:

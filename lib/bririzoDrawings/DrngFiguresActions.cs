@@ -72,4 +72,24 @@ namespace bririzoDrawings
     {
         public DrngMirrorFiguresAction(DrngActionParams prms) : base(prms) { }
     }
+
+    /// <summary>
+    /// Figures deleted; undo puts them back in the document (also when the document has purged
+    /// them). Recorded with the list of the figures.
+    /// </summary>
+    public class DrngDeleteFiguresAction : ActionBase
+    {
+        public DrngDeleteFiguresAction(ActionParams prms) : base(prms) { }
+
+        public override void Undo(object undoData)
+        {
+            foreach (vdFigure fig in (List<vdFigure>)undoData)
+            {
+                vdDocument doc = fig.Document;
+                if (doc.Model.Entities.FindFromId(fig.Id) != fig) doc.Model.Entities.AddItem(fig);
+                fig.Deleted = false;
+                doc.Redraw(true);
+            }
+        }
+    }
 }

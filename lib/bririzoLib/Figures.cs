@@ -74,11 +74,12 @@ namespace bririzoLib
     {
         /// <summary>
         /// Rebuilds the parts of a multiline after its vertexes changed; a plain polyline has none.
+        /// A multiline's segments are read from its vertexes, so it is updated and its modify
+        /// listeners told.
         /// </summary>
         public static void DoExpand(IProjectDomainExt proj, object prms, vdPolyline pl)
         {
-            if (!(pl is AlcMultiline)) return;
-            throw new NotImplementedException();
+            if (pl is AlcMultiline) pl.UpdateEx();
         }
     }
 

@@ -441,6 +441,7 @@ namespace bririzoLib
 
         /// <summary>
         /// The visible figure of the active layout nearest to pt, within the pick tolerance, or null.
+        /// Of equally near figures the one drawn last wins (a trace on a drawing line, not the drawing).
         /// </summary>
         public static vdFigure GetFigureAtPoint(vdDocument doc, gPoint pt)
         {
@@ -453,7 +454,7 @@ namespace bririzoLib
                 gPoint c = fig.getClosestPointTo(pt);
                 if (c == null) continue;
                 double d = c.Distance2D(pt);
-                if (d <= tol && d < bd) { bd = d; best = fig; }
+                if (d <= tol && d <= bd) { bd = d; best = fig; }
             }
             return best;
         }

@@ -95,7 +95,8 @@ namespace VectorDraw.Professional.Control
                 gPoint c = f.getClosestPointTo(wp);
                 if (c == null) continue;
                 double d = c.Distance2D(wp);
-                if (d <= tol && d < bd) { bd = d; best = f; }
+                // Of equally near figures the one drawn last (it lies on top) wins.
+                if (d <= tol && d <= bd) { bd = d; best = f; }
             }
             if (best == m_FigureOver) return;
             if (m_FigureOver != null) doc.RaiseFigureMouseOver(m_FigureOver, vdFigure.FigureMouseEventArgs.FigureMouseAction.MouseOut);

@@ -255,10 +255,10 @@ namespace VectorDraw.Professional.vdFigures
             AfterModify("VertexList");
         }
 
-        /// <summary>Inserts v into segment segmentIndex, i.e. after vertex segmentIndex.</summary>
-        public void InsertVertex(int segmentIndex, Vertex v)
+        /// <summary>Inserts v so that it stands at index (at the end past the last vertex).</summary>
+        public void InsertVertex(int index, Vertex v)
         {
-            m_Vertexes.Insert(Math.Min(segmentIndex + 1, m_Vertexes.Count), v);
+            m_Vertexes.Insert(Math.Min(index, m_Vertexes.Count), v);
         }
 
         public override Box BoundingBox
