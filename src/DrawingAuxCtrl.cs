@@ -42,6 +42,8 @@ namespace renleVio
             m_Proj = proj;
             m_DrawingId = drawingId;
             m_Frm = frm;
+            // The right click on the drawing opens the window's menu (terminate, undo, arc).
+            m_Frm.ppRightClick.Manager.SetPopupContextMenu(this.vdfcDoc, m_Frm.ppRightClick);
         }
 
         void InitializeComponent()

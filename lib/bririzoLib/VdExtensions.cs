@@ -132,7 +132,10 @@ namespace bririzoLib
         /// </summary>
         public static string GetAcceptedActions(BaseAction action)
         {
-            throw new NotImplementedException();
+            if (action == null) return "";
+            string prompt = action.Prompt;
+            int start = prompt.IndexOf('['), end = prompt.IndexOf(']', start + 1);
+            return start >= 0 && end > start ? prompt.Substring(start + 1, end - start - 1).Trim() : "";
         }
     }
 

@@ -377,12 +377,15 @@ namespace bririzoLib
         /// </summary>
         public static void SetAreaHatch(vdDocument doc, vdColor color, bool on)
         {
-            throw new NotImplementedException();
+            doc.PolylineHatchColor = on ? color : null;
         }
 
+        /// <summary>
+        /// Switches area hatching off.
+        /// </summary>
         public static void ResetAreaHatch(vdDocument doc)
         {
-            throw new NotImplementedException();
+            SetAreaHatch(doc, null, false);
         }
 
         /// <summary>

@@ -2,7 +2,8 @@
 // written from the calls in this program. A BarManager shows each Bar as a ToolStrip of its links
 // in the bar's dock control (or its form); a PopupMenu is a ContextMenuStrip built from its links.
 // The strips follow the items' Caption, Enabled, Visibility and Down; a click on a strip item, or
-// PerformClick, raises the item's ItemClick and then the manager's.
+// PerformClick, raises the item's ItemClick and then the manager's. On a form, a key pressed clicks
+// the enabled item with that ItemShortcut.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -664,12 +665,29 @@ namespace DevExpress.XtraBars
             ForceInitialize();
         }
 
-        // Builds the tool strips of the bars (once).
+        // Builds the tool strips of the bars (once); on a form, the form's keys run the shortcuts.
         public void ForceInitialize()
         {
             if (m_Built || m_Initializing || Form == null) return;
             m_Built = true;
             foreach (Bar b in Bars) b.Build(HostOf(b));
+            Form form = Form as Form;
+            if (form == null) return;
+            form.KeyPreview = true;
+            form.KeyDown += Form_KeyDown;
+        }
+
+        // A key pressed on the form clicks the enabled item whose ItemShortcut it is. A manager on a
+        // user control gets no keys here: the window that holds the control passes them on.
+        void Form_KeyDown(object sender, KeyEventArgs e)
+        {
+            foreach (BarItem i in Items)
+                if (i.Enabled && i.ItemShortcut != BarShortcut.Empty && i.ItemShortcut.Key == e.KeyData)
+                {
+                    e.Handled = e.SuppressKeyPress = true;
+                    i.PerformClick();
+                    return;
+                }
         }
 
         Control HostOf(Bar bar)

@@ -39,6 +39,9 @@ namespace VectorDraw.Actions
         public vdLayout Layout { get; private set; }
         internal gPoint ReferencePoint { get; private set; }
         public gPoint MouseLocation { get { return Layout.MouseLocation; } }
+        /// <summary>The prompt shown while the action waits; the keywords it accepts are listed in
+        /// brackets, e.g. "Next point or [Arc,Line]:".</summary>
+        public string Prompt { get { return m_Prompt ?? ""; } }
         public bool WaitingPoint { get { return m_Running && !m_Finished; } }
         internal StatusCode Status { get; private set; } = StatusCode.Normal;
         /// <summary>What the user gave: a gPoint, a double, a keyword string, "" for an empty line,
@@ -436,7 +439,8 @@ namespace VectorDraw.Professional.ActionUtilities
 
         /// <summary>Draws a polyline on the active layer: points (or lengths), keywords A (arc segments
         /// tangent to the last one), L (line segments), U (undo the last point), C (close and end); an
-        /// empty line ends it. Esc or a cancel drops it. True when a polyline of 2+ points was added.</summary>
+        /// empty line ends it. Esc or a cancel drops it. True when a polyline of 2+ points was added.
+        /// It is hatched in the document's PolylineHatchColor when one is set.</summary>
         public bool CmdPolyLine()
         {
             if (!Start(vdActionNames.CmdPolyLine)) return false;
@@ -476,6 +480,7 @@ namespace VectorDraw.Professional.ActionUtilities
                 pl.setDocumentDefaults();
                 pl.VertexList = vs;
                 if (closed) pl.Flag = VdConstPlineFlag.PlFlagCLOSE;
+                if (m_Doc.PolylineHatchColor != null) pl.HatchColor = m_Doc.PolylineHatchColor.Copy();
                 Layout.Entities.AddItem(pl);
                 return true;
             }

@@ -219,6 +219,8 @@ namespace VectorDraw.Professional.vdObjects
         public bool EnableAutoGripOn { get; set; } = true;
         public bool ShowUCSAxis { get; set; } = true;
         public bool PenCapsSquare { get; set; }
+        /// <summary>The hatch colour of the polylines CmdPolyLine draws; null: not hatched.</summary>
+        public vdColor PolylineHatchColor { get; set; }
         public bool DisableShowPrinterPaper { get; set; }
 
         public Stack<bool> FreezeModifyEvents { get; } = new Stack<bool>();

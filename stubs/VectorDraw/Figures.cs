@@ -226,6 +226,9 @@ namespace VectorDraw.Professional.vdFigures
             set { if (m_Flag != value && BeforeModify("Flag", value)) { m_Flag = value; AfterModify("Flag"); } }
         }
 
+        /// <summary>The colour the polyline is hatched in; null: not hatched.</summary>
+        public vdColor HatchColor { get; set; }
+
         bool IsClosed { get { return m_Flag == VdConstPlineFlag.PlFlagCLOSE; } }
         int SegmentCount { get { int n = m_Vertexes.Count; return n < 2 ? 0 : (IsClosed ? n : n - 1); } }
 
@@ -313,6 +316,7 @@ namespace VectorDraw.Professional.vdFigures
         internal override void WriteXml(XmlElement e)
         {
             e.SetAttribute("Flag", ((int)m_Flag).ToString(CultureInfo.InvariantCulture));
+            if (HatchColor != null) e.SetAttribute("HatchColor", vdXmlSerializer.ColorText(HatchColor));
             foreach (Vertex v in m_Vertexes)
             {
                 XmlElement ve = e.OwnerDocument.CreateElement("Vertex");
@@ -325,6 +329,7 @@ namespace VectorDraw.Professional.vdFigures
         internal override void ReadXml(XmlElement e)
         {
             m_Flag = (VdConstPlineFlag)int.Parse(e.GetAttribute("Flag"), CultureInfo.InvariantCulture);
+            HatchColor = e.HasAttribute("HatchColor") ? vdXmlSerializer.ParseColor(e.GetAttribute("HatchColor")) : null;
             m_Vertexes = new Vertexes();
             foreach (XmlElement ve in e.SelectNodes("Vertex"))
                 m_Vertexes.Add(new Vertex(vdXmlSerializer.GetPoint(ve, "Point"), double.Parse(ve.GetAttribute("Bulge"), CultureInfo.InvariantCulture)));

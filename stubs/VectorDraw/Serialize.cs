@@ -31,12 +31,12 @@ namespace VectorDraw.Serialize
             return double.TryParse(e.GetAttribute(name), NumberStyles.Float, Inv, out v) ? v : 0;
         }
 
-        static string ColorText(vdColor c)
+        internal static string ColorText(vdColor c)
         {
             return c == null || c.ByLayer ? "ByLayer" : c.SystemColor.ToArgb().ToString("X8", Inv);
         }
 
-        static vdColor ParseColor(string s)
+        internal static vdColor ParseColor(string s)
         {
             if (string.IsNullOrEmpty(s) || s == "ByLayer") return new vdColor();
             return new vdColor(System.Drawing.Color.FromArgb(int.Parse(s, NumberStyles.HexNumber, Inv)));
