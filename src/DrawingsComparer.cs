@@ -44,8 +44,10 @@ namespace renleVio
                     Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return false;
             }
-            Place(modified, p.ScaleX, p.ScaleY, p.Rotation, new gPoint(p.DrawingProps.OriginX - p.OriginX, p.DrawingProps.OriginY - p.OriginY), null);
+            // The picked origin lands on the origin of the sheet's drawing, as the sheet places it.
             vdInsert main = vdDocumentExt.MainDrawing(prms.sheetDoc);
+            gPoint origin = vdInsertExt.BlockToWorld(main, new gPoint(p.DrawingProps.OriginX, p.DrawingProps.OriginY, 0));
+            Place(modified, p.ScaleX, p.ScaleY, p.Rotation, new gPoint(origin.x - p.OriginX, origin.y - p.OriginY), null);
             proj.ProjectDrawingsManagement.LoadDoc(original, prms.docGID, "", 1);
             Place(original, main.Xscale, main.Yscale, Globals.RadiansToDegrees(main.Rotation), main.InsertionPoint, main.Block.Origin);
 

@@ -186,5 +186,63 @@ namespace renleVio.Tests
                 Assert.Null(prms.drawingsCompareForm.Overlay);
             }
         }
+
+        static IDrawingsCompareFrm Overlay(TestProject t, vdDocument sheet, DrawingsComparisonParams p)
+        {
+            var prms = new SetOverlayPrms { sheetDoc = sheet, docGID = new Guid(vdDocumentExt.DrawingGID(sheet)), parameters = p, drawingsCompareForm = new DrawingsCompareFrm(Guid.Empty) };
+            Assert.True(DrawingsComparer.SetOverlay(t.Proj, prms));
+            return prms.drawingsCompareForm;
+        }
+
+        [Fact]
+        public void ItsOwnDrawingPlacedAsOnTheSheetIsUnchanged()
+        {
+            using (var t = new TestProject())
+            {
+                t.Open("Walls");
+                vdDocument sheet = t.Doc("Walls").vdDoc;
+                vdDocumentExt.AdjustDrawing(sheet, 2, 3, 0, new gPoint(10, 20), new gPoint(0, 0), false);
+                // The drawing's origin (1,1) shows at (12,23); the other file, scaled alike, has it at (2,3).
+                var p = new DrawingsComparisonParams { DrawingPath = Path.Combine(t.Proj.ProjFolder, "Plan.xml"), PageNo = 1, ScaleX = 2, ScaleY = 3, OriginX = 2, OriginY = 3 };
+                p.DrawingProps.OriginX = p.DrawingProps.OriginY = 1;
+                vdDocument o = Overlay(t, sheet, p).Overlay;
+                Func<Color, int> n = c => Figures(o, c).Length;
+                Assert.Equal(new[] { 5, 0, 0 }, new[] { n(DrawingsComparer.Unchanged), n(DrawingsComparer.Removed), n(DrawingsComparer.Added) });
+            }
+        }
+
+        [Fact]
+        public void ImagesDifferOnlyAtTheSpot()
+        {
+            using (var t = new TestProject())
+            {
+                string folder = t.Proj.ProjFolder;
+                for (int i = 0; i < 2; i++)
+                    using (var bmp = new Bitmap(40, 30))
+                    using (var g = Graphics.FromImage(bmp))
+                    {
+                        g.Clear(Color.White);
+                        g.FillRectangle(Brushes.Black, 0, 0, 40, 3);
+                        if (i == 1) g.FillRectangle(Brushes.Black, 20, 10, 4, 4);
+                        bmp.Save(Path.Combine(folder, i + ".png"));
+                    }
+                // The sheet is built from its drawing, now the first picture.
+                t.Proj.ProjData.Tables["Drawings"].Rows[0]["DRNGOriginalPath"] = "0.png";
+                var sheet = new vdDocument();
+                t.Proj.ProjectDrawingsManagement.SheetFromDB(sheet, t.SheetGID("Walls"), true);
+                var p = new DrawingsComparisonParams { DrawingPath = Path.Combine(folder, "1.png"), CompareImages = true, ImageFixedHeight = 60 };
+                var image = Overlay(t, sheet, p).Overlay.Blocks.FindName("Compared").Entities.OfType<vdImage>().Single();
+                using (var bmp = new Bitmap(image.ImageDefinition.FileName))
+                {
+                    Assert.Equal(new[] { 80, 60 }, new[] { bmp.Width, bmp.Height });
+                    Assert.Equal(DrawingsComparer.Unchanged.ToArgb(), bmp.GetPixel(10, 2).ToArgb());
+                    Assert.Equal(DrawingsComparer.Added.ToArgb(), bmp.GetPixel(44, 24).ToArgb());
+                    for (int y = 0; y < 60; y++)
+                        for (int x = 0; x < 80; x++)
+                            // Only red and green pixels have R and G apart.
+                            if (bmp.GetPixel(x, y).R != bmp.GetPixel(x, y).G) Assert.True(x >= 38 && x < 50 && y >= 18 && y < 30);
+                }
+            }
+        }
     }
 }
