@@ -202,6 +202,8 @@ namespace renleVio
             ins.Xscale = from.Xscale;
             ins.Yscale = from.Yscale;
             ins.Rotation = from.Rotation;
+            // The store leaves it out of the sheet (ProjectDrawingsManagement.DocToDB).
+            ins.SetXProp(vdDocumentExt.OverlayProp, 1);
             doc.Model.Entities.AddItem(ins);
         }
     }

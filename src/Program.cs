@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Threading;
 using System.Windows.Forms;
 using bririzoLib;
 
@@ -12,12 +13,20 @@ namespace renleVio
         /// </summary>
         public static ProjectMainFrm Start(string projectFile)
         {
+            // A refusal thrown in a handler (ilLIB.MessageException) is shown, and the program goes on.
+            Application.ThreadException -= ShowException;
+            Application.ThreadException += ShowException;
             ProjectDomain proj = new ProjectDomain(projectFile);
             ProjectMainFrm mainFrm = new ProjectMainFrm(proj);
             mainFrm.Show();
             foreach (DataRow row in proj.Sheets.Select())
                 MsrmntsBaseUIIntfc.OpenSheet(proj, row["SheetGID"].ToString(), false, DrawingOperationMode.D_UNDEFINED);
             return mainFrm;
+        }
+
+        static void ShowException(object sender, ThreadExceptionEventArgs e)
+        {
+            ILVSLib.ilLIB.HandleExceptions(e.Exception, true, true);
         }
 
         [STAThread]

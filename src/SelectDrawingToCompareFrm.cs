@@ -279,6 +279,8 @@ namespace renleVio
             else
             {
                 DrawingComparisonParameters.DrawingProps.ScaleSpec = DrawingComparisonParameters.DrawingProps.GlobalScale(e.Item.Caption);
+                DrawingComparisonParameters.ScaleX = DrawingComparisonParameters.DrawingProps.ScaleSpec.X;
+                DrawingComparisonParameters.ScaleY = DrawingComparisonParameters.DrawingProps.ScaleSpec.Y;
             }
         }
 

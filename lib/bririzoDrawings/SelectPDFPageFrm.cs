@@ -1,9 +1,9 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Text;
-using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using Docnet.Core;
+using Docnet.Core.Models;
 using ILVSLib;
 
 namespace bririzoDrawings
@@ -40,13 +40,10 @@ namespace bririzoDrawings
                 return f.ShowDialog() == DialogResult.OK ? f.PageNo : 0;
         }
 
-        /// <summary>
-        /// The page objects of the file (/Type /Page, not /Pages).
-        /// </summary>
         static int PageCount(string path)
         {
-            string text = Encoding.GetEncoding("ISO-8859-1").GetString(File.ReadAllBytes(path));
-            return Regex.Matches(text, @"/Type\s*/Page(?![A-Za-z])").Count;
+            using (var reader = DocLib.Instance.GetDocReader(path, new PageDimensions(1d)))
+                return reader.GetPageCount();
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Data;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Docnet.Core;
 using Docnet.Core.Converters;
@@ -92,14 +93,23 @@ namespace bririzoLib
 
         /// <summary>
         /// Writes doc (with its osnap mode) as the saved document of the sheet, in sheetRow or in
-        /// the sheet's row of the project.
+        /// the sheet's row of the project; the overlay of a comparison is left out.
         /// </summary>
         public void DocToDB(Guid sheetGID, vdDocument doc, DataRow sheetRow)
         {
             DataRow row = sheetRow ?? SheetRow(sheetGID.ToString());
             if (row == null) throw new InvalidOperationException(string.Format("Sheet {0} not found", sheetGID));
             if (doc.osnapMode != VectorDraw.Geometry.OsnapMode.DISABLE) doc.SetXProp(vdDocumentExt.OsnapModeProp, (int)doc.osnapMode);
-            row["SheetDoc"] = doc.SaveToString();
+            string text = doc.SaveToString();
+            if (doc.Model.Entities.Any(f => f.GetXProp(vdDocumentExt.OverlayProp) != null))
+            {
+                vdDocument copy = new vdDocument();
+                copy.LoadFromString(text);
+                foreach (vdInsert ins in copy.Model.Entities.OfType<vdInsert>().Where(f => f.GetXProp(vdDocumentExt.OverlayProp) != null))
+                    ins.Deleted = ins.Block.Deleted = true;
+                text = copy.SaveToString();
+            }
+            row["SheetDoc"] = text;
         }
 
         /// <summary>

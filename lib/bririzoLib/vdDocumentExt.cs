@@ -27,6 +27,8 @@ namespace bririzoLib
         public const string DrawingTypeProp = "DRNGType";
         public const string SheetGIDProp = "SheetGID";
         public const string OsnapModeProp = "OsnapMode";
+        /// <summary>Extended property of an insert of a comparison's overlay.</summary>
+        public const string OverlayProp = "CompareOverlay";
         const string EmptyLayerName = "EmptyLayer";
 
         #region drawing of the sheet

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using bririzoDrawings;
 using bririzoLib;
@@ -23,13 +26,7 @@ namespace renleVio.Tests
                 t.Open("Walls");
                 DocCtrl doc = t.Doc("Walls");
                 doc.HSLayer(doc.vdDoc.Layers.FindName("Partition"), true);
-                string plan2 = Path.Combine(t.Proj.ProjFolder, "Plan2.xml");
-                TestProject.Answer(DialogResult.OK, () => doc.bbiCompare.PerformClick(), f =>
-                {
-                    var select = f as SelectDrawingToCompareFrm;
-                    if (select != null) select.DrawingComparisonParameters.DrawingPath = plan2;
-                });
-                Assert.True(doc.bbiCompare.Down);
+                CompareWithPlan2(t, doc);
                 Assert.NotNull(doc.vdDoc.Blocks.FindName("Added"));
 
                 IDrawingsCompareFrm form = null;
@@ -47,6 +44,34 @@ namespace renleVio.Tests
                 Assert.Null(doc.vdDoc.Blocks.FindName("Added"));
                 Assert.True(doc.vdDoc.Layers.FindName("Partition").Frozen);
                 Assert.False(doc.vdDoc.Layers.FindName("North wall").Frozen);
+            }
+        }
+
+        static void CompareWithPlan2(TestProject t, DocCtrl doc)
+        {
+            string plan2 = Path.Combine(t.Proj.ProjFolder, "Plan2.xml");
+            TestProject.Answer(DialogResult.OK, () => doc.bbiCompare.PerformClick(), f =>
+            {
+                var select = f as SelectDrawingToCompareFrm;
+                if (select != null) select.DrawingComparisonParameters.DrawingPath = plan2;
+            });
+            Assert.True(doc.bbiCompare.Down);
+        }
+
+        [Fact]
+        public void ClosingWhileComparingStoresTheSheetWithoutTheOverlay()
+        {
+            using (var t = new TestProject())
+            {
+                t.Open("Walls");
+                DocCtrl doc = t.Doc("Walls");
+                int figures = doc.vdDoc.Model.Entities.Count;
+                CompareWithPlan2(t, doc);
+                t.MainFrm.Close();
+                var stored = new vdDocument();
+                new ProjectDomain(t.FileName).ProjectDrawingsManagement.SheetFromDB(stored, t.SheetGID("Walls"), false, false);
+                Assert.Equal(figures, stored.Model.Entities.Count);
+                Assert.Null(stored.Blocks.FindName("Added"));
             }
         }
 
@@ -101,6 +126,30 @@ namespace renleVio.Tests
             }
         }
 
+        static DevExpress.XtraBars.BarSubItem ShownScaleList(SelectDrawingToCompareFrm form)
+        {
+            form.Show();
+            Application.DoEvents();
+            var calibrate = ((DevExpress.XtraEditors.DropDownButton)form.Controls.Find("ddbCalibrate", true)[0]).DropDownControl;
+            return (DevExpress.XtraBars.BarSubItem)calibrate.ItemLinks.Single(l => l.Item.Name == "bbiSetScale").Item;
+        }
+
+        [Fact]
+        public void ANamedScalePlacesTheOtherDrawing()
+        {
+            using (var t = new TestProject())
+            {
+                t.Open("Walls");
+                vdDocument sheet = t.Doc("Walls").vdDoc;
+                var form = new SelectDrawingToCompareFrm(Guid.Empty, t.Proj, sheet, "Plan.xml");
+                var p = form.DrawingComparisonParameters;
+                p.DrawingPath = Path.Combine(t.Proj.ProjFolder, "Plan.xml");
+                ShownScaleList(form).ItemLinks.Single(l => l.Item.Caption == "1:5").Item.PerformClick();
+                form.Close();
+                Assert.Equal(5, vdDocumentExt.MainDrawing(Overlay(t, sheet, p).Modified).Xscale);
+            }
+        }
+
         [Fact]
         public void CalibrationLeftWithoutUpdateKeepsTheEarlierScaleAndPoints()
         {
@@ -111,10 +160,7 @@ namespace renleVio.Tests
                 var p = form.DrawingComparisonParameters;
                 p.DrawingPath = Path.Combine(t.Proj.ProjFolder, "Plan2.xml");
                 p.SetScale(10, new gPoint(0, 0), new gPoint(3, 4));
-                form.Show();
-                Application.DoEvents();
-                var calibrate = ((DevExpress.XtraEditors.DropDownButton)form.Controls.Find("ddbCalibrate", true)[0]).DropDownControl;
-                var setScale = (DevExpress.XtraBars.BarSubItem)calibrate.ItemLinks.Single(l => l.Item.Name == "bbiSetScale").Item;
+                var setScale = ShownScaleList(form);
                 int step = 0;
                 double pickedScale = 0;
                 // The points and the length are given, then the dialog is left by Exit.
@@ -163,6 +209,60 @@ namespace renleVio.Tests
                     Assert.True(bmp.GetPixel(10, 10).GetBrightness() > 0.9);
                 }
             }
+        }
+
+        [Fact]
+        public void APdfOfTwoPagesInObjectStreamsAsksForThePage()
+        {
+            using (var t = new TestProject())
+            {
+                string pdf = Path.Combine(t.Proj.ProjFolder, "Two.pdf");
+                WriteTwoPagePdf(pdf);
+                int page = 0;
+                Assert.Single(TestProject.Answer(DialogResult.OK, () => page = SelectPDFPageFrm.GetPDFPage(pdf),
+                    f => ((NumericUpDown)f.Controls.Find("sePage", true)[0]).Value = 2));
+                Assert.Equal(2, page);
+            }
+        }
+
+        /// <summary>
+        /// Two pages whose objects lie in a compressed object stream, found through a
+        /// cross-reference stream, as most PDF writers make them.
+        /// </summary>
+        static void WriteTwoPagePdf(string file)
+        {
+            string[] objs = { "<</Type/Catalog/Pages 2 0 R>>", "<</Type/Pages/Kids[3 0 R 4 0 R]/Count 2>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 100]>>", "<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 100]>>" };
+            string header = "", body = "";
+            for (int i = 0; i < objs.Length; i++) { header += (i + 1) + " " + body.Length + " "; body += objs[i] + " "; }
+            byte[] packed = Zlib(Encoding.ASCII.GetBytes(header + body));
+            var pdf = new MemoryStream();
+            Action<string> put = s => { byte[] b = Encoding.ASCII.GetBytes(s); pdf.Write(b, 0, b.Length); };
+            put("%PDF-1.5\n");
+            long objStm = pdf.Length;
+            put($"5 0 obj\n<</Type/ObjStm/N 4/First {header.Length}/Filter/FlateDecode/Length {packed.Length}>>\nstream\n");
+            pdf.Write(packed, 0, packed.Length);
+            put("\nendstream\nendobj\n");
+            long xref = pdf.Length;
+            // Entries of 1, 2 and 1 bytes: object 0 free, objects 1 to 4 in stream 5, objects 5 and 6 at their offsets.
+            var x = new List<byte> { 0, 0, 0, 0 };
+            for (int i = 0; i < 4; i++) x.AddRange(new byte[] { 2, 0, 5, (byte)i });
+            foreach (long off in new[] { objStm, xref }) x.AddRange(new byte[] { 1, (byte)(off >> 8), (byte)off, 0 });
+            put($"6 0 obj\n<</Type/XRef/Size 7/W[1 2 1]/Root 1 0 R/Length {x.Count}>>\nstream\n");
+            pdf.Write(x.ToArray(), 0, x.Count);
+            put($"\nendstream\nendobj\nstartxref\n{xref}\n%%EOF\n");
+            File.WriteAllBytes(file, pdf.ToArray());
+        }
+
+        static byte[] Zlib(byte[] data)
+        {
+            var ms = new MemoryStream();
+            ms.Write(new byte[] { 0x78, 0x9C }, 0, 2);
+            using (var d = new DeflateStream(ms, CompressionMode.Compress, true)) d.Write(data, 0, data.Length);
+            uint a = 1, b = 0;
+            foreach (byte c in data) { a = (a + c) % 65521; b = (b + a) % 65521; }
+            ms.Write(new[] { (byte)(b >> 8), (byte)b, (byte)(a >> 8), (byte)a }, 0, 4);
+            return ms.ToArray();
         }
 
         [Fact]

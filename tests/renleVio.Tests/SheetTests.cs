@@ -22,6 +22,11 @@ namespace renleVio.Tests
                 Assert.Equal(new[] { "Rooms", "Walls", "Openings" }, t.MainFrm.DocsContainer.TabPages.Cast<TabPage>().Select(p => p.Text));
                 Assert.NotNull(vdDocumentExt.MainDrawing(t.Doc("Walls").vdDoc));
                 Assert.Same(t.Doc("Openings"), t.MainFrm.ActiveDocumentCtrl);
+
+                // A refusal thrown in a handler is shown, and the program goes on.
+                Exception refusal = Record.Exception(() => ilLIB.MessageExceptionRsrc("DrawingNotSelected"));
+                Assert.Single(TestProject.Answer(DialogResult.OK, () => Application.OnThreadException(refusal)));
+                Assert.True(t.MainFrm.Visible);
             }
         }
 
