@@ -1205,7 +1205,10 @@ namespace renleVio
                 foreach (vdLayer lr in vdDoc.Layers)
                     if (LrCanBeShown(lr))
                         if (lr.IsFrozen() != hideAll)
+                        {
                             lr.SetFrozen(hideAll, false, true);
+                            SheetFlags.UpdateLayerVisibility(lr);
+                        }
 
                 //Send notification for group of measurements
                 Notifications.NotificationsManager.SendNotification(new ProjectViewNotificationMessage(ProjectViewNotificationCode.MsrmntVisibilityChange, Proj.ProjGID, 

@@ -6,6 +6,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using bririzoDrawings;
 using Docnet.Core;
 using Docnet.Core.Converters;
 using Docnet.Core.Models;
@@ -87,6 +88,9 @@ namespace bririzoLib
             doc.SetXProp(vdDocumentExt.DrawingGIDProp, drawingGID.ToString());
             doc.SetXProp(vdDocumentExt.SheetGIDProp, row["SheetGID"].ToString());
             if (drawingRow != null) doc.SetXProp(vdDocumentExt.DrawingTypeProp, Convert.ToInt32(drawingRow["DRNGType"]));
+            // The main drawing takes its drawing properties' scale and rotation.
+            IDrawingProperties props = vdDocumentExt.DrawingPropsOfSheet(doc, m_Proj);
+            vdDocumentExt.AdjustDrawing(doc, props.ScaleX(doc), props.ScaleY(doc), props.RotationAngle, null, null, false);
             if (regen) doc.CommandAction.RegenAll();
             return row;
         }

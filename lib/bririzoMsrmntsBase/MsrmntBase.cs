@@ -113,7 +113,7 @@ namespace bririzoMsrmntsBase
             Layer.Delete();
 
             DataRow row = MsrmntRow(m_Proj, MSRMNTGID);
-            if (row != null) row.Delete();
+            if (row != null && !SheetIsReadOnly) row.Delete();
 
             if (action != null) action.Actions.Add(action, this, false);
             if (saveDoc) SaveDoc();
@@ -181,8 +181,17 @@ namespace bririzoMsrmntsBase
             return false;
         }
 
+        /// <summary>
+        /// A read-only sheet (another user holds its lock) keeps its project rows, as its document.
+        /// </summary>
+        bool SheetIsReadOnly
+        {
+            get { return Layer.Document.FileProperties.FilePermissions == vdFileProperties.FilePermissionsEnum.ReadOnly; }
+        }
+
         void WriteRow()
         {
+            if (SheetIsReadOnly) return;
             DataRow row = MsrmntRow(m_Proj, MSRMNTGID);
             if (row == null)
             {

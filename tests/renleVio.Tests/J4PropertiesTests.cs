@@ -44,6 +44,10 @@ namespace renleVio.Tests
                 DocCtrl rooms = t.Doc("Rooms");
                 Assert.Equal(Math.PI / 6, rooms.vdDoc.MainDrawing().Rotation, 9);
                 Assert.Equal(1, rooms.vdDoc.MainDrawing().Xscale);
+                // Black and white on and off reloads the sheet: the drawing stays rotated.
+                rooms.bbiBW.PerformClick();
+                rooms.bbiBW.PerformClick();
+                Assert.Equal(Math.PI / 6, rooms.vdDoc.MainDrawing().Rotation, 9);
                 Assert.Equal(Color.White.ToArgb(), rooms.vdDoc.Palette.Background.ToArgb());
             }
             using (var t = new TestProject())

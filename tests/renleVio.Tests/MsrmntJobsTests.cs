@@ -65,6 +65,11 @@ namespace renleVio.Tests
                 t.Send(SheetNotificationMessageCode.LoadDoc, new SheetSpecNtfMsg() { DocCtrl = doc });
                 Assert.True(Layer(doc, NorthWall).Frozen);
                 Assert.False(doc.SetLayerVisibility(NorthWall, false));
+
+                // Show all lasts across a reload too.
+                doc.SetAllMeasurementsVisibility(false);
+                t.Send(SheetNotificationMessageCode.LoadDoc, new SheetSpecNtfMsg() { DocCtrl = doc });
+                Assert.False(Layer(doc, NorthWall).Frozen);
             }
         }
 
@@ -172,11 +177,13 @@ namespace renleVio.Tests
                 TestProject.Answer(DialogResult.OK, () => t.Open("Walls"));
                 DocCtrl doc = t.Doc("Walls");
                 string saved = SheetDoc(t);
+                var rows = Rows(t).Select(r => r["MSRMNTGID"]).ToArray();
 
                 Duplicate(doc, "0,0", "1,1");
                 TestProject.Answer(DialogResult.Yes, () => doc.DeleteMeasurement(new Guid(NorthWall), "ConfirmDelete"));
                 Assert.Null(Layer(doc, NorthWall));
                 Assert.Equal(saved, SheetDoc(t));
+                Assert.Equal(rows, Rows(t).Select(r => r["MSRMNTGID"]));
             }
         }
     }
