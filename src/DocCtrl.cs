@@ -996,6 +996,8 @@ namespace renleVio
             this.bbiOsnaps.Enabled = true;
             // F3 (its shortcut) toggles the osnaps in every state, as in the drawing's own keys.
             this.bbiDisableOsnaps.Enabled = true;
+            // Terminate is on while a job runs (drawing, or an action loop open).
+            this.bbiTerminateJob.Enabled = IsDrawing || vdDocumentExt.InAction(vdDoc);
             this.bbiProgress.Enabled = true;
             this.bbiProgressText.Enabled = true;
             this.bsiExclamation__SheetIsRO.Enabled = true;

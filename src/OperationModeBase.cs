@@ -175,7 +175,7 @@ namespace renleVio
       {
         if (args.MouseAction == vdFigure.FigureMouseEventArgs.FigureMouseAction.MouseIn)
         {
-          var layer = m_FigureOnMouse != null ? m_FigureOnMouse.Layer : null;
+          var layer = AlcMultiline.GetMainFig(args.Entity).Layer;
           if (layer != null && layer.IsMeasurementLayer())
           {
             string res = layer.MeasurementRes();

@@ -17,7 +17,7 @@ namespace renleVio.Tests
     /// </summary>
     public class MsrmntJobsTests
     {
-        const string NorthWall = "da0bf2ef-837f-495f-92c3-1034343f19bb";
+        internal const string NorthWall = "da0bf2ef-837f-495f-92c3-1034343f19bb";
 
         static vdLayer Layer(DocCtrl doc, string msrmntGID)
         {

@@ -127,6 +127,20 @@ namespace renleVio.Tests
         }
 
         [Fact]
+        public void ALockedMeasurementsTooltipSaysLocked()
+        {
+            using (var t = new TestProject())
+            {
+                t.Open("Walls");
+                DocCtrl doc = t.Doc("Walls");
+                doc.vdDoc.Layers.FindName("Partition").Lock = true;
+                Mouse(doc, "OnMouseMove", MouseButtons.None, 4, 4);
+                Assert.StartsWith("Partition", doc.vdDoc.ToolTipText);
+                Assert.EndsWith(" (Locked)", doc.vdDoc.ToolTipText);
+            }
+        }
+
+        [Fact]
         public void ClickSelectsTheTracedLineEscClearsAndPopupItemsEditNodes()
         {
             using (var t = new TestProject())

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using bririzoLib;
 using DevExpress.XtraBars;
 using ILVSLib;
-using VectorDraw.Actions;
 using VectorDraw.Geometry;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Professional.vdObjects;
@@ -254,36 +253,52 @@ namespace renleVio.Tests
                 finally { ilLIB.DevMode = false; }
         }
 
-        /// <summary>Runs a pick under a message loop (a user at the screen) while stop is called.</summary>
-        static StatusCode PickStoppedBy(vdDocument doc, Action stop)
+        /// <summary>
+        /// A duplicate of North wall started inside the running message loop (a user at the
+        /// screen); at its second destination item is clicked: whether item was enabled then and
+        /// whether the job stopped.
+        /// </summary>
+        static bool[] DuplicateStoppedBy(DocCtrl d, BarItem item)
         {
-            StatusCode st = StatusCode.Normal;
+            bool enabled = false, stopped = false;
             int ticks = 0;
             using (var f = new Form())
-            using (var timer = new Timer { Interval = 50 })
+            using (var start = new Timer { Interval = 50 })
+            using (var drive = new Timer { Interval = 50 })
             {
-                // A pick left running after stop gets a point, so the test fails instead of hanging.
-                timer.Tick += (s, e) => { if (ticks++ == 0) stop(); else doc.SendCommandActionString("1,1"); };
-                f.Shown += (s, e) =>
+                start.Tick += (s, e) =>
                 {
-                    timer.Start();
-                    gPoint p;
-                    st = doc.ActionUtility.getUserPoint(out p);
+                    start.Stop();
+                    drive.Start();
+                    d.DuplicateMsrmnt(new Guid(MsrmntJobsTests.NorthWall));
                     f.Close();
                 };
+                // A job left running after the click is cancelled, so the test fails instead of hanging.
+                drive.Tick += (s, e) =>
+                {
+                    if (++ticks == 1) d.vdDoc.SendCommandActionString("0,0");
+                    else if (ticks == 2)
+                    {
+                        enabled = item.Enabled;
+                        item.PerformClick();
+                        stopped = !d.vdDoc.InAction();
+                    }
+                    else d.vdDoc.SendCommandActionString("");
+                };
+                f.Shown += (s, e) => start.Start();
                 Application.Run(f);
             }
-            return st;
+            return new[] { enabled, stopped };
         }
 
         [Fact]
-        public void RecordingAndTerminateJobCancelARunningPick()
+        public void RecordingAndTerminateJobStopARunningJob()
         {
             using (var t = new TestProject())
             {
                 DocCtrl d = Walls(t);
-                Assert.Equal(StatusCode.Cancel, PickStoppedBy(d.vdDoc, () => d.bbiRecording.PerformClick()));
-                Assert.Equal(StatusCode.Cancel, PickStoppedBy(d.vdDoc, () => d.bbiTerminateJob.PerformClick()));
+                Assert.Equal(new[] { true, true }, DuplicateStoppedBy(d, d.bbiRecording));
+                Assert.Equal(new[] { true, true }, DuplicateStoppedBy(d, d.bbiTerminateJob));
             }
         }
     }
