@@ -75,7 +75,7 @@ namespace renleVio
             m_CurOsnapMode = Doc.osnapMode;
             Doc.OsnapModePreserve = true;
             Doc.OrthoMode = false;
-            this.bbiOrtho.Down = true;
+            this.bbiOrtho.Down = false;
             Doc.Palette.Background = Color.Black;
             vdfcOp.BaseControl.vdKeyDown +=
                 new VectorDraw.Professional.Control.KeyDownEventHandler(this.BaseControl_vdKeyDown);

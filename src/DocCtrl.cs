@@ -220,7 +220,7 @@ namespace renleVio
                     m_DrngOperations = Proj.MdtrExec(ProjMdtrActions.X2dMsrmtsFactoryGet, this, false) as OperationModeBase;
                     break;
                 default:
-                    ilLIB.ThrowExceptionSNH(string.Format("Drawing operation not defined", dom.ToString()));
+                    ilLIB.ThrowExceptionSNH(string.Format("Drawing operation not defined {0}", dom.ToString()));
                     break;
             }
             m_DrngOperationsMode = dom;
@@ -1904,7 +1904,7 @@ namespace renleVio
                         (this.Parent as DevExpress.XtraTab.XtraTabPage).Text = docProps.SheetTitle;
 
             if ((snMess.Code & SheetNotificationMessageCode.Regenerate) == SheetNotificationMessageCode.Regenerate)
-                DocDraw(regen: false);
+                DocDraw(regen: true);
 
             // Scale, rotation, axes, scale dimensions and background changes are collected into
             // one zoom-extents and redraw.

@@ -190,7 +190,7 @@ namespace renleVio
 
 		public bool ClosePage(XtraTabPage tp )
 		{
-			if(tp==null)
+			if(tp==null || IsRecording())
 				return false;
 
 			ContainerControl ctrl = m_DocsContainer.FormInTabPage(tp);

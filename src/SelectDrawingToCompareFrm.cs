@@ -20,8 +20,8 @@ namespace renleVio
 
         /// <summary>
         /// Reuses the caller's form instance when one exists, so settings from earlier comparisons
-        /// carry over. Only the current drawing name is refreshed, and imageHeight is applied only
-        /// when a new form is created.
+        /// carry over. Only the current drawing name and what it allows are refreshed, and
+        /// imageHeight is applied only when a new form is created.
         /// </summary>
         public static bool SelectDrawingToCompare(IProjectDomainExt proj, vdDocument sheetDoc, ref SelectDrawingToCompareFrm selectDrawingToCompareFrm, string currentDrawingName, int imageHeight)
         {
@@ -31,7 +31,12 @@ namespace renleVio
                 selectDrawingToCompareFrm.ImageHeight = imageHeight;
             }
             else
+            {
                 selectDrawingToCompareFrm.m_CurrentDrawingName = currentDrawingName;
+                // The reused form follows the drawing: an image or PDF is compared as an image only.
+                selectDrawingToCompareFrm.ceImageComparison.Enabled = !selectDrawingToCompareFrm.IsImage;
+                if (selectDrawingToCompareFrm.IsImage) selectDrawingToCompareFrm.ceImageComparison.Checked = true;
+            }
 
             return selectDrawingToCompareFrm.ShowDialog() == System.Windows.Forms.DialogResult.OK;
         }
@@ -81,11 +86,12 @@ namespace renleVio
         }
 
         /// <summary>
-        /// Runs on every Shown event. Links are cleared first so that reopening a reused form does
-        /// not duplicate the scale entries.
+        /// Runs on every Shown event. The earlier items leave the bar manager and their links are
+        /// cleared first so that reopening a reused form does not duplicate the scale entries.
         /// </summary>
         void FillBarManager()
         {
+            for (int i = bbiSetScale.ItemLinks.Count - 1; i >= 0; i--) bmSelectDrawing.Items.Remove(bbiSetScale.ItemLinks[i].Item);
             bbiSetScale.ClearLinks();
 
             AddButton(-1, ILStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc("SetScaleOnDrawing"));
@@ -168,15 +174,16 @@ namespace renleVio
             if (bririzoLibExt.GetFileType(m_CurrentDrawingName) != bririzoLibExt.GetFileType(docPath))
                 ilLIB.MessageException(string.Format(ILStandardLIB.ilStandardLIB.RsrcMngr.GetStrRsrc("SelectedFileTypeDiffersFromOriginal"), m_CurrentDrawingName, docPath));
 
-            // Params are rebuilt from the sheet's drawing properties before the page is chosen, so
+            int pageNo = bririzoLibExt.FileIsPDF(docPath) ? SelectPDFPageFrm.GetPDFPage(docPath) : 1;
+
+            // A page number of 0 or less means no page was picked, so the previous path and its
+            // calibration stay.
+            if (pageNo <= 0) return;
+
+            // Params are rebuilt from the sheet's drawing properties once the page is chosen, so
             // earlier calibration never carries over to a new file.
             ResetComparisonParams();
-
-            DrawingComparisonParameters.PageNo = bririzoLibExt.FileIsPDF(docPath) ? SelectPDFPageFrm.GetPDFPage(docPath) : 1;
-
-            // A page number of 0 or less means no page was picked, so the previous path stays
-            // shown.
-            if (DrawingComparisonParameters.PageNo <= 0) return;
+            DrawingComparisonParameters.PageNo = pageNo;
 
 
             SetDrawingPath(docPath);

@@ -123,6 +123,64 @@ namespace renleVio.Tests
                 var pdfImages = (CheckBox)pdf.Controls.Find("ceImageComparison", true)[0];
                 Assert.True(pdfImages.Checked);
                 Assert.False(pdfImages.Enabled);
+
+                // The same form reused for a vector drawing lets the user choose, and for a PDF again forces images.
+                Action<string> reuse = name => TestProject.Answer(DialogResult.Cancel,
+                    () => SelectDrawingToCompareFrm.SelectDrawingToCompare(t.Proj, t.Doc("Walls").vdDoc, ref pdf, name, 768));
+                reuse("Plan.xml");
+                Assert.True(pdfImages.Enabled);
+                pdfImages.Checked = false;
+                reuse("Plan.pdf");
+                Assert.True(pdfImages.Checked);
+                Assert.False(pdfImages.Enabled);
+            }
+        }
+
+        [Fact]
+        public void ACancelledPdfPageKeepsTheEarlierDrawingAndCalibration()
+        {
+            using (var t = new TestProject())
+            {
+                t.Open("Walls");
+                string pdf = Path.Combine(t.Proj.ProjFolder, "Two.pdf");
+                WriteTwoPagePdf(pdf);
+                var form = new SelectDrawingToCompareFrm(Guid.Empty, t.Proj, t.Doc("Walls").vdDoc, "Plan.pdf");
+                form.Show();
+                var p = form.DrawingComparisonParameters;
+                p.DrawingPath = pdf;
+                p.SetScale(10, new gPoint(0, 0), new gPoint(3, 4));
+                p.OriginX = 2;
+                // The file is picked, then the page dialog is cancelled.
+                TestProject.Answer(DialogResult.None, () => ((Button)form.Controls.Find("sbSelectFromFolder", true)[0]).PerformClick(), f =>
+                {
+                    if (f is SelectPDFPageFrm) f.BeginInvoke((MethodInvoker)(() => f.DialogResult = DialogResult.Cancel));
+                    else
+                    {
+                        f.Controls.OfType<ComboBox>().First(c => c.Text == "").Text = pdf;
+                        f.BeginInvoke((MethodInvoker)((IButtonControl)f.AcceptButton).PerformClick);
+                    }
+                });
+                p = form.DrawingComparisonParameters;
+                Assert.Equal(new object[] { pdf, 1, 2d, 2d }, new object[] { p.DrawingPath, p.PageNo, p.ScaleX, p.OriginX });
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void OrthoGoesOnAtTheFirstClickAndOffKeepsTheOsnaps()
+        {
+            using (var t = new TestProject())
+            {
+                var p = new DrawingsComparisonParams { DrawingPath = Path.Combine(t.Proj.ProjFolder, "Plan.xml"), PageNo = 1 };
+                var states = new List<string>();
+                TestProject.Answer(DialogResult.Cancel, () => new CalibrateDrawingForCompareFrm(t.Proj, p).PerformOp(DrawingOps.doGetOrigin), f =>
+                {
+                    var doc = ((vdControls.vdFramedControl)f.Controls.Find("vdfcOp", true)[0]).BaseControl.ActiveDocument;
+                    var ortho = ((ToolStrip)f.Controls.Find("Tools", true)[0]).Items.Cast<ToolStripItem>().Single(i => i.Text == "Ortho");
+                    for (int i = 0; i < 2; i++) { ortho.PerformClick(); states.Add(doc.OrthoMode + " " + doc.osnapMode); }
+                });
+                string osnaps = " " + vdDocumentExt.DefaultOsnapMode;
+                Assert.Equal(new[] { "True" + osnaps, "False" + osnaps }, states);
             }
         }
 

@@ -179,13 +179,15 @@ namespace renleVio.Tests
                         Item("bbiExit").PerformClick();
                         Item("bbiSave__AndClose").PerformClick();
                         m_Frm.Close();
+                        var tabs = (DevExpress.XtraTab.XtraTabControl)m_Frm.Controls.Find("xtDrawings", true)[0];
+                        Assert.False(m_Frm.ClosePage(tabs.SelectedTabPage));
                         Assert.Equal(DialogResult.None, m_Frm.DialogResult);
                         Doc.SendCommandActionString("10,0");
                         Doc.SendCommandActionString("");
                     }),
-                    Input("0,0"), Click("bbiLinear"), MessageBox(texts), MessageBox(texts), MessageBox(texts),
+                    Input("0,0"), Click("bbiLinear"), MessageBox(texts), MessageBox(texts), MessageBox(texts), MessageBox(texts),
                     Click("bbiSave__AndClose"));
-                Assert.Equal(3, texts.Count);
+                Assert.Equal(4, texts.Count);
                 Assert.Single(Traces);
                 Assert.Equal(DialogResult.OK, m_Frm.DialogResult);
             }
