@@ -238,8 +238,8 @@ namespace renleVio
             this.Name = "CalibrateDrawingForCompareFrm";
             this.ShowInTaskbar = false;
             this.Text = "CalibrateDrawingFrm";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.GetOriginFrm_FormClosing);
-            this.Load += new System.EventHandler(this.GetOriginFrm_Load);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.CalibrateDrawingForCompareFrm_FormClosing);
+            this.Load += new System.EventHandler(this.CalibrateDrawingForCompareFrm_Load);
             ((System.ComponentModel.ISupportInitialize)(this.bmDrawingOp)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();

@@ -61,7 +61,7 @@ namespace renleVio
         /// Order matters: the drawing is loaded and model space made active before it is wrapped in
         /// the "Drawing" insert and zoomed.
         /// </summary>
-        private void GetOriginFrm_Load(object sender, EventArgs e)
+        private void CalibrateDrawingForCompareFrm_Load(object sender, EventArgs e)
         {
             vdFramedControlExt.HideStyles(vdfcOp, false);
             AdjustScreenSize(0d);
@@ -370,7 +370,7 @@ namespace renleVio
             vdDocumentExt.CancelAllActions(Doc);
             DialogResult = DialogResult.OK;
         }
-        private void GetOriginFrm_FormClosing(object sender, FormClosingEventArgs e)
+        private void CalibrateDrawingForCompareFrm_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Repeats the cancel for every other way of closing, including Exit and the window's
             // close box.

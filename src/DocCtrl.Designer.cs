@@ -387,7 +387,7 @@ namespace renleVio
             this.beiZoomAndPan.Edit = this.repositoryItemZoomTrackBar2;
             this.beiZoomAndPan.Id = 21;
             this.beiZoomAndPan.Name = "beiZoomAndPan";
-            this.beiZoomAndPan.EditValueChanged += new System.EventHandler(this.barEditItem2_EditValueChanged);
+            this.beiZoomAndPan.EditValueChanged += new System.EventHandler(this.beiZoomAndPan_EditValueChanged);
             // 
             // repositoryItemZoomTrackBar2
             // 

@@ -872,7 +872,7 @@ namespace renleVio
             m_AerialView.DrawRect();
         }
 
-        private void barEditItem2_EditValueChanged(object sender, EventArgs e)
+        private void beiZoomAndPan_EditValueChanged(object sender, EventArgs e)
         {
             m_AerialView.UpdateDrawing(-1);
         }
@@ -1031,7 +1031,7 @@ namespace renleVio
             doc.ActiveLayer = doc.Layer0();
 
             bool saved_bbiPolarTrackLock_Down = this.bbiPolarTrackLock.Down;
-            ActionsList m_LocActionsList = new DuplicateMsrmntActionsList(m_ActionsList);
+            ActionsList locActionsList = new DuplicateMsrmntActionsList(m_ActionsList);
 
             var isSaved = false;
             try
@@ -1083,7 +1083,7 @@ namespace renleVio
                         {
                             if (isMoved)
                             {
-                                AddLayerMeasurement(Proj.MdtrExec(ProjMdtrActions.GetIMsrmntBase, msrmntLr, false) as IMsrmntBase, curmsrmntLr, m_LocActionsList);
+                                AddLayerMeasurement(Proj.MdtrExec(ProjMdtrActions.GetIMsrmntBase, msrmntLr, false) as IMsrmntBase, curmsrmntLr, locActionsList);
                                 isSaved = true;
                             }
                             else
@@ -1116,7 +1116,7 @@ namespace renleVio
                 vdDocumentExt.SelectFigure(doc, null);
                 // All copies from one duplicate session go into a local actions list, which is
                 // added to the parent once and only if at least one copy was saved.
-                if (isSaved) m_LocActionsList.ParentActionsList.Add(m_LocActionsList, null, false);
+                if (isSaved) locActionsList.ParentActionsList.Add(locActionsList, null, false);
                 // Removes the deleted, unplaced copy layers from the document.
                 doc.ClearEraseItems();
 
@@ -1594,7 +1594,7 @@ namespace renleVio
 
         #region Notification handling
 
-        void HighlightInstanceFigures(string msrmntGID, int intanceId, bool highlight)
+        void HighlightInstanceFigures(string msrmntGID, int instanceId, bool highlight)
         {
             vdLayer lyr = vdDocumentExt.GetLayerOnXProp(vdDoc, "MSRMNTGID", msrmntGID);
 
@@ -1610,7 +1610,7 @@ namespace renleVio
 
                 vdEntities lyrEntities = lyr.GetReferenceObjects();
                 foreach (vdFigure fig in lyrEntities)
-                    fig.HighLight = highlight && ilLIB.ToInt(fig.GetXPropStr("FigMINo"), 0) == intanceId;
+                    fig.HighLight = highlight && ilLIB.ToInt(fig.GetXPropStr("FigMINo"), 0) == instanceId;
                 DocDraw();
             }
             finally

@@ -11,8 +11,6 @@ using VectorDraw.Professional.vdCollections;
 using VectorDraw.Professional.vdPrimaries;
 using VectorDraw.Professional.vdFigures;
 using VectorDraw.Generics;
-using laylib = bririzoLib;
-using laylib2 = bririzoDrawings;
 using bririzoLib;
 using VectorDraw.Geometry;
 
@@ -22,7 +20,7 @@ namespace renleVio
 	{
 		bririzoLib.IProjectDomainExt m_Proj;
 
-		protected laylib.toXtraTab xtDrawings;
+		protected bririzoLib.toXtraTab xtDrawings;
 		private DevExpress.XtraBars.BarManager bmDrawingsAuxFrm;
 		private DevExpress.XtraBars.Bar bar1;
 		private DevExpress.XtraBars.BarButtonItem bbiSave__AndClose;
@@ -52,7 +50,7 @@ namespace renleVio
 
 		private System.ComponentModel.IContainer components = null;
 
-		private laylib.toXtraTab m_DocsContainer { get{ return this.xtDrawings; } }
+		private bririzoLib.toXtraTab m_DocsContainer { get{ return this.xtDrawings; } }
 
 		/// <summary>
 		/// Resolves to null when the selected tab holds no DrawingAuxCtrl or no tab is selected.
@@ -160,7 +158,7 @@ namespace renleVio
  
 			if(Recording)
 			{
-				string acceptedActions=laylib.vdActionExt.GetAcceptedActions(this.m_Doc.ActiveLayOut.ActiveAction);
+				string acceptedActions=bririzoLib.vdActionExt.GetAcceptedActions(this.m_Doc.ActiveLayOut.ActiveAction);
 				bbiTerminateJob.Enabled= true;
 				bbiUndo.Enabled= true;
 			
@@ -285,7 +283,7 @@ namespace renleVio
 			{ 
 				selecting=true;
 
-				laylib2.EditDrawingsTreeAction act= new laylib2.EditDrawingsTreeAction(OperationId, m_Proj, laylib.DrawingsTreeMode.Select);
+				bririzoDrawings.EditDrawingsTreeAction act= new bririzoDrawings.EditDrawingsTreeAction(OperationId, m_Proj, bririzoLib.DrawingsTreeMode.Select);
 				if(act.PerformAction(this))
 					OpenDrawing(act.DrawingId);
 			}
@@ -311,7 +309,7 @@ namespace renleVio
 			if(m_Doc!=null)
 			{
 				OsnapMode om= m_DrawingAuxCtrl.m_CurOsnapMode;
-				if(laylib2.OSnapsFrm.SetOsnapMode(this.OperationId, m_Doc, ref om))
+				if(bririzoDrawings.OSnapsFrm.SetOsnapMode(this.OperationId, m_Doc, ref om))
 				   m_DrawingAuxCtrl.m_CurOsnapMode= om;
 			}
 		}
@@ -399,7 +397,7 @@ namespace renleVio
                 StartRecording();
 
                 if(isClosed)
-                    laylib.vdDocumentExt.SetAreaHatch(m_Doc, new vdColor(Color.Red), true);
+                    bririzoLib.vdDocumentExt.SetAreaHatch(m_Doc, new vdColor(Color.Red), true);
 
                 if (!m_Doc.CommandAction.CmdPolyLine())
 					return null; //exit command
@@ -428,14 +426,14 @@ namespace renleVio
                 StopRecording();
 
                 if(isClosed)
-                    laylib.vdDocumentExt.ResetAreaHatch(m_Doc);
+                    bririzoLib.vdDocumentExt.ResetAreaHatch(m_Doc);
             }
 
 		}
 
 		void SelectFigure(vdPolyline pl)
 		{
-			laylib.vdDocumentExt.SelectFigure(m_Doc, pl);
+			bririzoLib.vdDocumentExt.SelectFigure(m_Doc, pl);
 			m_DrawingAuxCtrl.SetCurFigure(pl, true);
         }
 
@@ -487,7 +485,7 @@ namespace renleVio
 
         private void bbiClearAll_ItemClick(object sender, ItemClickEventArgs e)
         {
-            laylib.vdLayerExt.Clear( m_DrawingAuxCtrl.GetLayer("MsrmntsLayer"));
+            bririzoLib.vdLayerExt.Clear( m_DrawingAuxCtrl.GetLayer("MsrmntsLayer"));
             m_Doc.Redraw(true);
         }
 
@@ -528,7 +526,7 @@ namespace renleVio
 		private void InitializeComponent()
 		{
 			this.components = new System.ComponentModel.Container();
-			this.xtDrawings = new laylib.toXtraTab();
+			this.xtDrawings = new bririzoLib.toXtraTab();
 			this.bmDrawingsAuxFrm = new DevExpress.XtraBars.BarManager(this.components);
 			this.bar1 = new DevExpress.XtraBars.Bar();
 			this.bbiSave__AndClose = new DevExpress.XtraBars.BarButtonItem();

@@ -483,9 +483,8 @@ namespace renleVio
     {
       vdDocument doc = vdDoc;
       vdSelection GripSelection = vdDoc.GetGripsCollection(false);
-      // Despite its name, this flag tests Shift; Shift toggles figures in and out of the selection
-      // instead of replacing it.
-      bool ctrldown = ((Control.ModifierKeys & Keys.Shift) == Keys.Shift);
+      // Shift toggles figures in and out of the selection instead of replacing it.
+      bool shiftDown = ((Control.ModifierKeys & Keys.Shift) == Keys.Shift);
       vdSelection returnSelection = null;
       VectorDraw.Actions.StatusCode status = doc.ActiveLayOut.ActionUtility.getUserStartWindowSelection(new System.Drawing.Point(e.X, e.Y), out returnSelection);
 
@@ -494,7 +493,7 @@ namespace renleVio
 
       // Without Shift and without the PickAdd setting, a new window replaces the current
       // selection.
-      if (!ctrldown && !doc.ActiveLayOut.ActiveActionRender.GlobalProperties.PickAdd)
+      if (!shiftDown && !doc.ActiveLayOut.ActiveActionRender.GlobalProperties.PickAdd)
         vdDoc.ClearAllGrips(GripSelection);
 
       // Events stay frozen while many figures are added or removed so listeners see one change,
@@ -502,7 +501,7 @@ namespace renleVio
       GripSelection.FreezeEvents = true;
       foreach (vdFigure fig in returnSelection)
       {
-        if (ctrldown)
+        if (shiftDown)
         {
           if (GripSelection.FindItem(fig))
           {
@@ -530,16 +529,16 @@ namespace renleVio
     protected void DoSelectFigure(vdFigure fig, ref bool cancel)
     {
       var GripSelection = vdDoc.GetGripsCollection(false);
-      bool ctrldown = ((Control.ModifierKeys & Keys.Shift) == Keys.Shift);
+      bool shiftDown = ((Control.ModifierKeys & Keys.Shift) == Keys.Shift);
 
-      if (!ctrldown)
+      if (!shiftDown)
         vdDoc.ClearAllGrips(GripSelection);
 
       // Sub-figures of a multiline resolve to their main figure, so toggling and selecting act on
       // the main figure as one unit.
       fig = AlcMultiline.GetMainFig(fig);
       // Shift-click on a figure that is already selected deselects it and ends the click there.
-      if (ctrldown && GripSelection.FindItem(fig))
+      if (shiftDown && GripSelection.FindItem(fig))
       {
         GripSelection.RemoveItem(fig);
         fig.ShowGrips = false;

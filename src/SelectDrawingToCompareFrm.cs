@@ -80,7 +80,7 @@ namespace renleVio
         private void AddButton(int unitType, string description)
         {
             DevExpress.XtraBars.BarButtonItem bbm = new DevExpress.XtraBars.BarButtonItem(bmSelectDrawing, description);
-            bbm.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiSetScale_EditValueChanged);
+            bbm.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiScale_ItemClick);
             bbm.Tag = unitType;
             bbiSetScale.AddItem(bbm);
         }
@@ -120,7 +120,7 @@ namespace renleVio
         }
         void SetImageHeightState()
         {
-            lblIixedHeight.Enabled = ceImageComparison.Checked;
+            lblFixedHeight.Enabled = ceImageComparison.Checked;
             seImageHeight.Enabled = ceImageComparison.Checked;
         }
 
@@ -276,7 +276,7 @@ namespace renleVio
             DoAction(DrawingOps.doRotate);
         }
 
-        private void bbiSetScale_EditValueChanged(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
+        private void bbiScale_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
             if (!IsDrawingSelected()) return;
 

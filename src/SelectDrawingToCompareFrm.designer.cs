@@ -47,7 +47,7 @@ namespace renleVio
             this.repositoryItemComboBox1 = new DevExpress.XtraEditors.Repository.RepositoryItemComboBox();
             this.ddbCalibrate = new DevExpress.XtraEditors.DropDownButton();
             this.ppCalibrateDrawing = new DevExpress.XtraBars.PopupMenu(this.components);
-            this.lblIixedHeight = new DevExpress.XtraEditors.LabelControl();
+            this.lblFixedHeight = new DevExpress.XtraEditors.LabelControl();
             this.seImageHeight = new DevExpress.XtraEditors.SpinEdit();
             this.tbcSensitivity = new DevExpress.XtraEditors.TrackBarControl();
             ((System.ComponentModel.ISupportInitialize)(this.pcDialog)).BeginInit();
@@ -222,13 +222,13 @@ namespace renleVio
             this.ppCalibrateDrawing.Manager = this.bmSelectDrawing;
             this.ppCalibrateDrawing.Name = "ppCalibrateDrawing";
             // 
-            // lblIixedHeight
+            // lblFixedHeight
             // 
-            this.lblIixedHeight.Location = new System.Drawing.Point(10, 157);
-            this.lblIixedHeight.Name = "lblIixedHeight";
-            this.lblIixedHeight.Size = new System.Drawing.Size(63, 13);
-            this.lblIixedHeight.TabIndex = 25;
-            this.lblIixedHeight.Text = "Image height";
+            this.lblFixedHeight.Location = new System.Drawing.Point(10, 157);
+            this.lblFixedHeight.Name = "lblFixedHeight";
+            this.lblFixedHeight.Size = new System.Drawing.Size(63, 13);
+            this.lblFixedHeight.TabIndex = 25;
+            this.lblFixedHeight.Text = "Image height";
             // 
             // seImageHeight
             // 
@@ -271,7 +271,7 @@ namespace renleVio
             this.ClientSize = new System.Drawing.Size(463, 235);
             this.Controls.Add(this.tbcSensitivity);
             this.Controls.Add(this.seImageHeight);
-            this.Controls.Add(this.lblIixedHeight);
+            this.Controls.Add(this.lblFixedHeight);
             this.Controls.Add(this.ddbCalibrate);
             this.Controls.Add(this.lblSensitivity);
             this.Controls.Add(this.ceImageComparison);
@@ -294,7 +294,7 @@ namespace renleVio
             this.Controls.SetChildIndex(this.ceImageComparison, 0);
             this.Controls.SetChildIndex(this.lblSensitivity, 0);
             this.Controls.SetChildIndex(this.ddbCalibrate, 0);
-            this.Controls.SetChildIndex(this.lblIixedHeight, 0);
+            this.Controls.SetChildIndex(this.lblFixedHeight, 0);
             this.Controls.SetChildIndex(this.seImageHeight, 0);
             this.Controls.SetChildIndex(this.tbcSensitivity, 0);
             ((System.ComponentModel.ISupportInitialize)(this.pcDialog)).EndInit();
@@ -327,7 +327,7 @@ namespace renleVio
         private DevExpress.XtraBars.BarButtonItem bbiSetRotation;
         private DevExpress.XtraEditors.DropDownButton ddbCalibrate;
         private DevExpress.XtraBars.PopupMenu ppCalibrateDrawing;
-        private DevExpress.XtraEditors.LabelControl lblIixedHeight;
+        private DevExpress.XtraEditors.LabelControl lblFixedHeight;
         private DevExpress.XtraEditors.SpinEdit seImageHeight;
         private DevExpress.XtraEditors.TrackBarControl tbcSensitivity;
         private DevExpress.XtraEditors.Repository.RepositoryItemImageComboBox repositoryItemImageComboBox1;
