@@ -188,7 +188,7 @@ namespace renleVio
                 // and any other state means visible.
                 foreach (vdLayer Layer in doc.Layers)
                     if (Layer.IsMeasurementLayer())
-                        SetMsrmntVisibility(Layer.MeasurementGID(), !Layer.IsFrozen() ? true : false);
+                        SetMsrmntVisibility(Layer.MeasurementGID(), !Layer.IsFrozen());
             }
             finally
             {

@@ -68,7 +68,7 @@ namespace renleVio
             Proj.ProjectDrawingsManagement.LoadDoc(Doc, Guid.Empty, Params.DrawingPath, Params.PageNo);
             if (Doc.ActiveLayOut != Doc.Model) Doc.ActiveLayOut = Doc.Model;
             VectorDraw.Professional.vdFigures.vdInsert insertMain = vdDocumentExt.DocToInsert(Doc, "Drawing");
-            ((VectorDraw.Professional.vdObjects.vdPrimary)insertMain.Block).SetXProp("XRefIsMain", (object)1);
+            insertMain.Block.SetXProp("XRefIsMain", 1);
             Doc.ZoomExtents();
             Doc.Redraw(true);
             Doc.osnapMode = vdDocumentExt.DefaultOsnapMode;
@@ -120,15 +120,13 @@ namespace renleVio
             try
             {
                 line = new VectorDraw.Professional.vdFigures.vdLine(Doc, StartPt, EndPt);
-                ((VectorDraw.Professional.vdObjects.vdPrimary)line).setDocumentDefaults();
-                ((VectorDraw.Professional.vdPrimaries.vdFigure)line).PenColor =
-                    new VectorDraw.Professional.vdObjects.vdColor(Color.Red); 
+                line.setDocumentDefaults();
+                line.PenColor = new VectorDraw.Professional.vdObjects.vdColor(Color.Red);
                 Doc.ActiveLayOut.Entities.AddItem(line);
                 Doc.Redraw(true);
                 using (ScaleFrm scaleFrm = new ScaleFrm(OperationId, Params.DrawingProps))
                 {
-                    DialogResult dlgRes = scaleFrm.ShowDialog(); 
-                    if (dlgRes == DialogResult.Cancel)
+                    if (scaleFrm.ShowDialog() == DialogResult.Cancel)
                     {
                         DialogResult = DialogResult.Cancel;
                         return false;
@@ -175,7 +173,7 @@ namespace renleVio
             scaleDim.Layer = vdDocumentExt.Layer0(Doc);
             Doc.ActiveLayOut.Entities.AddItem(scaleDim);
             scaleDim.dimText = FormatDim(Params.ScaleLength);
-            scaleDim.SetXProp(key, (object)val);
+            scaleDim.SetXProp(key, val);
             Doc.Redraw(true);
         }
         #endregion
@@ -325,7 +323,7 @@ namespace renleVio
                 oInsert.Zscale = 1;
                 oInsert.Rotation = 0;
                 oInsert.AlignToViewSize = 20;
-                oInsert.UpdateXProp(blockName, (object)"1");
+                oInsert.UpdateXProp(blockName, "1");
                 doc.Model.Entities.AddItem(oInsert);
             }
             finally
@@ -432,7 +430,7 @@ namespace renleVio
             // The flag passed is true whenever the current mode is anything other than Point
             // alone.
             if (e.KeyData == Keys.F3)
-                vdDocumentExt.SetOsnap(Doc, (int)(Doc.osnapMode) != (int)VectorDraw.Geometry.OsnapMode.Point, ref m_CurOsnapMode);
+                vdDocumentExt.SetOsnap(Doc, Doc.osnapMode != VectorDraw.Geometry.OsnapMode.Point, ref m_CurOsnapMode);
         }
         #endregion
     }

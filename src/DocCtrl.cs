@@ -607,7 +607,7 @@ namespace renleVio
             // rounded to the sheet's decimal count. For example, 12.3456 with 2 decimals shows
             // 12.35.
             if (DrngOperations.InMeasurement)
-                tooltipText = Math.Abs(Math.Round(currentPoint.Distance2D(referencePoint), (int)vdDocumentExt.DrawingPropsOfSheet(vdDoc, Proj).DecimalsNo)).ToString();
+                tooltipText = Math.Abs(Math.Round(currentPoint.Distance2D(referencePoint), vdDocumentExt.DrawingPropsOfSheet(vdDoc, Proj).DecimalsNo)).ToString();
             else
                 tooltipText = "";
         }

@@ -106,7 +106,7 @@ namespace renleVio
                      mySheetTab.ShowCloseButton = DevExpress.Utils.DefaultBoolean.False;
                      
                      // Send it for sheet scope notifications that a sheet is opening.
-                     NotificationsManager.SendNotification(new SheetNotificationMessage(DrawingNotificationCode.SheetOpening, m_Proj.ProjGID, new SheetSpecNtfMsg() { DocCtrl = docCtrl as IMainCtrl }));                     
+                     NotificationsManager.SendNotification(new SheetNotificationMessage(DrawingNotificationCode.SheetOpening, m_Proj.ProjGID, new SheetSpecNtfMsg() { DocCtrl = docCtrl }));                     
                      return OpeningSheetResult.Success;
                  }
                  catch (Exception ex)
@@ -150,8 +150,6 @@ namespace renleVio
                      return OpeningSheetResult.AlreadyActive;
 
                  m_Proj.ProjUI.DocsContainer.ShowPage(sheetGID);
-                 OpeningSheetResult res = OpeningSheetResult.AlreadyOpen;
-
                  IDocCtrl docCtrl = null;
                  // The control is taken from the selected page only when it holds exactly one
                  // control; otherwise the notification carries a null DocCtrl.
@@ -160,7 +158,7 @@ namespace renleVio
 
                  // Send it for sheet scope notifications that a sheet has been activated.                    
                  NotificationsManager.SendNotification(new SheetNotificationMessage(DrawingNotificationCode.SheetActivated, m_Proj.ProjGID, new SheetSpecNtfMsg() { DocCtrl = (IMainCtrl)docCtrl }));
-                 return res;
+                 return OpeningSheetResult.AlreadyOpen;
              }
          }
     }

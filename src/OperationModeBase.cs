@@ -641,7 +641,7 @@ namespace renleVio
             CmdMoveGripPoints action = new CmdMoveGripPoints(TransUsrPt, doc.ActiveLayOut, ent, gripindex);
             doc.ActiveLayOut.ActionAdd(action);
             m_DocCtrl.SetAuxAction(true);
-            StatusCode res = action.WaitToFinish();
+            action.WaitToFinish();
           }
           finally
           {

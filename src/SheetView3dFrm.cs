@@ -95,7 +95,7 @@ namespace renleVio
 
         private void Rotate3d()
         {
-            Doc.CommandAction.View3D(("VRot"));
+            Doc.CommandAction.View3D("VRot");
         }
 
         private void AlignToView()
@@ -260,7 +260,7 @@ namespace renleVio
 
         private void bbiExport_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            string n = ((Form)this).Text.GetDocName(false, this, false);
+            string n = Text.GetDocName(false, this, false);
             // An empty name means no file was chosen, so nothing is exported.
             if (n != "")
                 m_Proj.ProjectDrawingsManagement.ExportSheet(Doc, Guid.Empty, n);
