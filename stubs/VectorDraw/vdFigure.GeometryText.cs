@@ -1,5 +1,5 @@
 // Stand-in for the VectorDraw CAD engine (not the maker's code): a figure's geometry taken as text
-// and put back, which the program's undo of move, rotate and mirror needs. Added by helper LIBC.
+// and put back, which the program's undo of move, rotate and mirror needs.
 using System.Xml;
 
 namespace VectorDraw.Professional.vdPrimaries
