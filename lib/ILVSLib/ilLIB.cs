@@ -147,7 +147,7 @@ namespace ILVSLib
         }
 
         /// <summary>
-        /// Writes the data of the form's controls to a spreadsheet file (job J29): one sheet per
+        /// Writes the data of the form's controls to a spreadsheet file: one sheet per
         /// tree list (the visible columns' captions, then one row per node, children after their
         /// parent) and one sheet of the editors' names and values. The bar manager's own controls
         /// are left out.

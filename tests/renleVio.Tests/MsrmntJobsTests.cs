@@ -13,7 +13,8 @@ using Xunit;
 namespace renleVio.Tests
 {
     /// <summary>
-    /// Jobs J6, J7, J8, J11 and J12 on the sample's "Walls" sheet, and the read-only rule.
+    /// Measurement visibility, duplicate, delete, undo and shortcuts on the sample's "Walls"
+    /// sheet, and the read-only rule.
     /// </summary>
     public class MsrmntJobsTests
     {

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace renleVio.Tests
 {
-    public class J21View3dTests
+    public class View3dTests
     {
         [Fact]
         public void View3dShowsTheClosedMeasurementPolylineAsAFace()

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace renleVio.Tests
 {
-    public class J4PropertiesTests
+    public class DrawingPropertiesTests
     {
         const string UpperFloor = "0ba8a5f5-b39b-4711-962f-68e0bf746357";
         const string GroundFloor = "8459fa6b-c82b-4c2f-baab-3c552e9e45f9";

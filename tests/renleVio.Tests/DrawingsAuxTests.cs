@@ -10,7 +10,7 @@ using Xunit;
 
 namespace renleVio.Tests
 {
-    public class J27DrawingsAuxTests
+    public class DrawingsAuxTests
     {
         DrawingsAuxFrm m_Frm;
         Exception m_Error;

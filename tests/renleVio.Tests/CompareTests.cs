@@ -16,7 +16,7 @@ using Xunit;
 
 namespace renleVio.Tests
 {
-    public class J20CompareTests
+    public class CompareTests
     {
         [Fact]
         public void CompareWithTheSecondVersionShowsTheMovedLineAndUpRestoresTheLayers()
