@@ -650,7 +650,7 @@ namespace renleVio
             this.bbiExport.ImageOptions.DisabledImageIndex = 45;
             this.bbiExport.ImageOptions.ImageIndex = 46;
             this.bbiExport.Name = "bbiExport";
-            this.bbiExport.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiSaveDrawing_ItemClick);
+            this.bbiExport.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.bbiExport_ItemClick);
             // 
             // bbiMagnifier
             // 

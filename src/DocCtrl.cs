@@ -1289,7 +1289,7 @@ namespace renleVio
         #region Save
 
         //-------------
-        private void bbiSaveDrawing_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
+        private void bbiExport_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
             Notifications.NotificationsManager.SendNotification(new ProjectDomainNotificationMessage(ProjectDomainNotificationCode.SaveDrawing, Proj.ProjGID, null));
 
